@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CraftingBlueprintUI : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HealEffect : MonoBehaviour
+{
+    public float displayDuration;
+
+    public void Init(int healAmount)
+    {
+        Destroy(gameObject, displayDuration);
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class HitsplatSpawner : MonoBehaviour
+{
+    public static HitsplatSpawner instance;
+
+    public GameObject hitsplatPrefab;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public void SpawnHitsplat(Vector2 position, int amount, GameObject parent)
+    {
+        GameObject hitsplat = Instantiate(hitsplatPrefab, (Vector3)position, Quaternion.identity);
+        Hitsplat program = hitsplat.GetComponent<Hitsplat>();
+
+        if (parent != null)
+        {
+            program.gameObject.transform.SetParent(parent.transform);
+        }
+    }
+}

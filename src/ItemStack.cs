@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class ItemStack
+{
+    public string shortCode;
+    public int amount;
+}
