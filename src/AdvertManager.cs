@@ -227,7 +227,7 @@ public class AdvertManager : MonoBehaviour
 
     }
     //Check whether we've shown too many adverts for either the whole session or just the gatcha
-    public bool CheckTooManyAdOffers(bool isGatcha)
+    public bool CheckTooManyAdOffers(bool isGatcha = false)
     {
         // Pruning first makes the count reflect only the last hour.
         CheckRemoveOldAdViews();

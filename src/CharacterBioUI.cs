@@ -83,7 +83,7 @@ public class CharacterBioUI : MonoBehaviour
         upgradeButton.onClick.RemoveAllListeners();
         snapshot.DeriveStats();
 
-        if(CharacterManager.instance.GetCharacterState(snapshot.character.shortCode) == CharacterManager.CharacterState.LOCKED)
+        if(CharacterManager.instance.GetCharacterState(snapshot.character.shortCode) == CharacterState.LOCKED)
         {
             upgradeButton.onClick.AddListener(() => {
                 CharacterManager.instance.UnlockCharacter(snapshot.character.shortCode, OnUnlock);

@@ -8,7 +8,8 @@ public class Item
         NONE,
         RED,
         YELLOW,
-        BLUE
+        BLUE,
+        CRAFTING_RESOURCE
     }
 
     public enum SpawnRarity

@@ -79,6 +79,14 @@ public class SaveManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
         return data.ultraEnabled;
     }
 
+    public void SetUltraEnabled(bool ultraEnabled)
+    {
+        data.ultraEnabled = ultraEnabled;
+        new GameSparks.Api.Requests.LogEventRequest().SetEventKey("SET_SCRIPT_DATA").SetEventAttribute("name", "ultraEnabled")
+            .SetEventAttribute("value", ultraEnabled ? 1 : 0)
+            .Send((response) => { if (response.HasErrors) Debug.Log("Error when trying to set ultra: " + response.Errors.JSON); });
+    }
+
     public void SetCompletionStars(string runName, int starComplete, int starCombo, int starNoDamage)
     {
         //Complete and hasnt gotten one before or had one from completion OR received new star level from combo and hasnt got one before

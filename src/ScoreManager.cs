@@ -24,6 +24,7 @@ public class ScoreManager : MonoBehaviour
     /// Total store of score
     /// </summary>
     private int totalScore;
+    private int bestScore;
 
     [Header("Stat modifiers")]
     public int distanceModifier;
@@ -32,6 +33,7 @@ public class ScoreManager : MonoBehaviour
 
     private static string KEY_TOTAL_SCORE = "FQ_TOTAL_SCORE";
     private static string KEY_DISTANCE = "FQ_DISTANCE";
+    private static string KEY_BEST_SCORE = "FQ_BEST_SCORE";
 
     private float playerStartPosX;
 
@@ -49,6 +51,11 @@ public class ScoreManager : MonoBehaviour
         if(PlayerPrefs.HasKey(KEY_TOTAL_SCORE))
         {
             totalScore = PlayerPrefs.GetInt(KEY_TOTAL_SCORE);
+        }
+
+        if(PlayerPrefs.HasKey(KEY_BEST_SCORE))
+        {
+            bestScore = PlayerPrefs.GetInt(KEY_BEST_SCORE);
         }
 
         if(PlayerPrefs.HasKey(KEY_DISTANCE))
@@ -72,6 +79,7 @@ public class ScoreManager : MonoBehaviour
 
         lastSessionScore = currentSessionScore;
         totalScore += currentSessionScore;
+        bestScore = Mathf.Max(bestScore, currentSessionScore);
         totalDistance += (int)distanceTravelled;
 
         distanceTravelled = 0;
@@ -79,6 +87,7 @@ public class ScoreManager : MonoBehaviour
 
         PlayerPrefs.SetInt(KEY_DISTANCE, totalDistance);
         PlayerPrefs.SetInt(KEY_TOTAL_SCORE, totalScore);
+        PlayerPrefs.SetInt(KEY_BEST_SCORE, bestScore);
         PlayerPrefs.Save();
     }
 
@@ -89,7 +98,7 @@ public class ScoreManager : MonoBehaviour
 
     public int GetBestScore()
     {
-        return 0;
+        return bestScore;
     }
 
     public int GetTotalScore()

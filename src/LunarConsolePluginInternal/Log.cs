@@ -7,6 +7,7 @@
 using System;
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace LunarConsolePluginInternal
 {

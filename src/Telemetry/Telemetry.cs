@@ -101,6 +101,7 @@ namespace Telemetry
         {
             LogDebugMessage("Sending Dratano Telemetry to " + TelemetrySettings.URL);
             RestRequest request = BuildRestRequest(json);
+            new RestClient(TelemetrySettings.URL).ExecuteAsync(request, OnTelemetryResponseReceived);
         }
 
         /// <summary>

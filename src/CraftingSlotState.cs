@@ -1,0 +1,6 @@
+public enum CraftingSlotState
+{
+    LOCKED,
+    EMPTY,
+    ACTIVE
+}

@@ -1,0 +1,6 @@
+public enum Currency
+{
+    NONE,
+    GOLD,
+    CAKE
+}

@@ -1,0 +1,4 @@
+/*
+ * A press or release of an input area.
+ */
+public delegate void InputHandler();

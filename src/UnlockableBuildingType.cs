@@ -1,0 +1,6 @@
+public enum UnlockableBuildingType
+{
+    ALCHEMY,
+    BARRACKS,
+    MINE
+}
