@@ -1,8 +1,8 @@
 /*
  * The host's commands, one a line: wait S, touch left|right, click NAME, drag FROM TO, call Type.Method [args], screen, quit.
- * An object is named by its name ("(Clone)" left out), a path of names ending with it ("Panels/Popup/Yes"), or else by the
- * text it (or a child) shows, or the sprite it shows; "#n" picks the n-th of several, in hierarchy order. Names with spaces
- * go in double quotes. An unknown or failing command prints an error and the next one runs.
+ * An object is named by its name ("(Clone)" left out), else by the text it shows, else by the sprite it shows; names before
+ * it, separated by '/', are those of objects it is under ("Panels/knight": the knight shown in a panel); "#n" picks the
+ * n-th of several, in hierarchy order. Names with spaces go in double quotes. An unknown or failing command prints an error and the next one runs.
  */
 using System;
 using System.Collections.Generic;
@@ -60,7 +60,8 @@ public static class Commands
         catch (Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-            Console.WriteLine("Error: " + e.Message);
+            var at = (e.StackTrace ?? "").Split('\n').FirstOrDefault(l => !l.Contains(" Commands.")) ?? "";
+            Console.WriteLine("Error: " + e.Message + " " + at.Trim());
         }
         return true;
     }
@@ -118,13 +119,15 @@ public static class Commands
         for (int i = 0; i < t.childCount; i++) AddTree(t.GetChild(i), ordered);
     }
 
-    static bool PathEndsWith(Transform t, string[] names)
+    // The ancestors (nearest first) hold the names before the last, in that order, though not necessarily one under the other.
+    static bool Under(Transform t, string[] names)
     {
-        for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
+        int i = names.Length - 2;
+        for (var parent = t.parent; parent != null && i >= 0; parent = parent.parent)
         {
-            if (t == null || Bare(t.name) != names[i]) return false;
+            if (Bare(parent.name) == names[i]) i--;
         }
-        return true;
+        return i < 0;
     }
 
     static string Shown(Transform t)
@@ -151,11 +154,12 @@ public static class Commands
         if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index)) name = name.Substring(0, hash);
         else index = 1;
 
-        var objects = ActiveObjects();
         var names = name.Split('/');
-        var found = objects.Where(t => PathEndsWith(t, names)).ToList();
-        if (found.Count == 0) found = objects.Where(t => Shown(t) == name).ToList();
-        if (found.Count == 0) found = objects.Where(t => SpriteShown(t) == name).ToList();
+        var last = names[names.Length - 1];
+        var objects = ActiveObjects().Where(t => Under(t, names)).ToList();
+        var found = objects.Where(t => Bare(t.name) == last).ToList();
+        if (found.Count == 0) found = objects.Where(t => Shown(t) == last).ToList();
+        if (found.Count == 0) found = objects.Where(t => SpriteShown(t) == last).ToList();
         if (found.Count == 0) throw new ArgumentException("no active object " + name);
         if (index < 1 || index > found.Count) throw new ArgumentException("there are " + found.Count + " active objects " + name);
         return found[index - 1].gameObject;
@@ -309,12 +313,24 @@ public static class Commands
 
     // ---- screen ----
 
+    // Faded out by a canvas group (alpha 0) on the object or a parent.
+    static bool Faded(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            var group = t.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0) return true;
+        }
+        return false;
+    }
+
     // Every text shown, with its object's path, then the currencies and the game status.
     public static void Screen()
     {
         Console.WriteLine("== screen: " + SceneManager.GetActiveScene().name);
         foreach (var t in ActiveObjects())
         {
+            if (Faded(t)) continue;
             string text = null;
             var label = t.GetComponent<Text>();
             if (label != null && label.isActiveAndEnabled) text = label.text;

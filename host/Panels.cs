@@ -18,12 +18,10 @@ public static class Panels
     public static IdleBuildingUI mine;
     public static CastleBuildingUI castle;
 
-    static bool built;
-
+    // Builds the panel and building prefabs (once).
     public static void Register()
     {
-        if (built) return;
-        built = true;
+        if (castle != null) return;
 
         characterSelection = CharacterSelection();
         buildingPane = BuildingPane();
@@ -146,6 +144,16 @@ public static class Panels
         selected.Fill();
         ui.selectedBlueprint = selected;
         ui.blueprintPrefab = BlueprintButton();
+
+        // The potions in the bag: those the lab makes, with the count of each.
+        var bag = Kit.UI("Bag", go.transform, 0, -450, 1200, 100).Add<BagUI>();
+        bag.anchor = Row("BagItems", bag.transform, 0, 0);
+        bag.slots = new List<Item.EquipmentSlot> { Item.EquipmentSlot.RED, Item.EquipmentSlot.YELLOW, Item.EquipmentSlot.BLUE };
+        bag.sources = new List<ItemSource> { ItemSource.CRAFTED };
+        var tracker = Kit.UI("BagItem", null, 0, 0, 100, 100).Add<ItemTrackerUI>();
+        tracker.Set("itemSprite", Kit.UI("ItemSprite", tracker.transform, 0, 10, 60, 60).Add<Image>())
+            .Set("itemAmount", Kit.Label(tracker.transform, "ItemAmount", "", 0, -35));
+        bag.prefab = Kit.Prefab(tracker.gameObject);
         ui.Fill();
         return Kit.Prefab(go);
     }
@@ -239,7 +247,7 @@ public static class Panels
         ui.maxLevelPane = Kit.UI("MaxLevelPane", t, 0, -200, 800, 300);
         Kit.Label(ui.maxLevelPane.transform, "MaxLevelLabel", "Max level", 0, 0);
         ui.upgradeButton = Kit.Button(ui.levelPane.transform, "UpgradeHeroButton", "", null, 0, 0);
-        ui.upgradeText = ui.upgradeButton.GetComponentInChildren<Text>();
+        ui.upgradeText = ui.upgradeButton.GetComponentInChildren<Text>(true);
         ui.potionSlots = Kit.UI("PotionSlots", ui.levelPane.transform, 0, 0, 800, 200);
         ui.buttons = new List<EquipmentSlotButton>
         {
@@ -343,7 +351,7 @@ public static class Panels
         ui.Set("anim", go.Add<Animator>())
             .Set("content", content)
             .Set("button", button)
-            .Set("buttonText", button.GetComponentInChildren<Text>())
+            .Set("buttonText", button.GetComponentInChildren<Text>(true))
             .Set("advertButton", Kit.Button(t, "WishAdvertButton", "Watch an advert for another wish", ui.AdvertButtonClick, 0, -350))
             .Set("countdownText", Kit.Label(t, "WishCountdown", "", 0, -150))
             .Set("itemImage", Kit.UI("WishItem", t, 0, 100, 200, 200).Add<Image>())

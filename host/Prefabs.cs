@@ -32,13 +32,24 @@ public static class Prefabs
 
     public static GameObject hero, coin, coin5, heart, chest, item, campfire, healthBar, hitsplat, hitParticles, passiveFeedbackText;
 
-    static bool built;
+    static GameObject missText, bodyPart, textRiser, flatTile, transitionTile, spikesTile, bone, goblin, skeleton, ogre;
 
-    // Builds the prefabs once and registers them; the physics settings of the project go with them.
+    // Builds the prefabs (once) and registers them; the physics settings of the project go with them.
     public static void Register()
     {
-        if (built) return;
-        built = true;
+        if (hero == null) Build();
+
+        TrashMan.Register("MissText", missText);
+        TrashMan.Register("BodyPart", bodyPart);
+        TrashMan.Register("HitParticles", hitParticles);
+        TrashMan.Register(TextRiser.PREFAB_NAME, textRiser);
+        Resources.Register("prefabs/terrain/flat", flatTile);
+        Resources.Register("prefabs/terrain/transition", transitionTile);
+        Resources.Register("prefabs/terrain/spikes", spikesTile);
+        Resources.Register("prefabs/enemies/bone", bone);
+        Resources.Register("prefabs/enemies/goblin", goblin);
+        Resources.Register("prefabs/enemies/skeleton", skeleton);
+        Resources.Register("prefabs/enemies/ogre", ogre);
 
         Physics2D.IgnoreLayerCollision(CHARACTER, CHARACTER);
         Physics2D.IgnoreLayerCollision(CHARACTER, ACTIVE_CHARACTER);
@@ -46,22 +57,23 @@ public static class Prefabs
         Physics2D.IgnoreLayerCollision(FEET, CHARACTER);
         Physics2D.IgnoreLayerCollision(FEET, ACTIVE_CHARACTER);
         Physics2D.IgnoreLayerCollision(FEET, FEET);
+    }
 
-        TrashMan.Register("MissText", FloatingText("MissText", "Miss"));
-        TrashMan.Register("BodyPart", BodyPart());
+    static void Build()
+    {
+        missText = FloatingText("MissText", "Miss");
+        bodyPart = BodyPart();
         hitParticles = Kit.Prefab(Kit.Obj("HitParticles").Add<ParticleSystem>().gameObject);
-        TrashMan.Register("HitParticles", hitParticles);
-        TrashMan.Register(TextRiser.PREFAB_NAME, TextRiserPrefab());
-
+        textRiser = TextRiserPrefab();
         hitsplat = FloatingText("Hitsplat", "");
         passiveFeedbackText = Kit.Prefab(Kit.Obj("PassiveFeedbackText").Add<TextMeshPro>().gameObject);
         healthBar = HealthBarPrefab("HealthBar");
 
-        Resources.Register("prefabs/terrain/flat", Tile("FlatTile", "sprites/terrain/flat", false));
-        Resources.Register("prefabs/terrain/transition", Tile("TransitionTile", "sprites/terrain/transition", false));
-        Resources.Register("prefabs/terrain/spikes", Tile("SpikesTile", "sprites/terrain/spikes", true));
+        flatTile = Tile("FlatTile", "sprites/terrain/flat", false);
+        transitionTile = Tile("TransitionTile", "sprites/terrain/transition", false);
+        spikesTile = Tile("SpikesTile", "sprites/terrain/spikes", true);
 
-        var bone = Kit.Obj("Bone");
+        bone = Kit.Obj("Bone");
         Kit.SpriteChild(bone.transform, "Sprite", "sprites/enemies/bone");
         bone.Add<Rigidbody2D>();
         var boneCollider = bone.Add<CircleCollider2D>();
@@ -69,11 +81,10 @@ public static class Prefabs
         boneCollider.radius = 0.2f;
         boneCollider.enabled = false;
         bone.Add<EnemyProjectile>();
-        Resources.Register("prefabs/enemies/bone", Kit.Prefab(bone));
-
-        Resources.Register("prefabs/enemies/goblin", Enemy("Goblin", "sprites/enemies/goblin", new Vector2(0.8f, 1f)));
-        Resources.Register("prefabs/enemies/skeleton", Enemy("Skeleton", "sprites/enemies/skeleton", new Vector2(0.8f, 1f)));
-        Resources.Register("prefabs/enemies/ogre", Enemy("Ogre", "sprites/enemies/ogre", new Vector2(1.2f, 1.6f)));
+        Kit.Prefab(bone);
+        goblin = Enemy("Goblin", "sprites/enemies/goblin", new Vector2(0.8f, 1f));
+        skeleton = Enemy("Skeleton", "sprites/enemies/skeleton", new Vector2(0.8f, 1f));
+        ogre = Enemy("Ogre", "sprites/enemies/ogre", new Vector2(1.2f, 1.6f));
 
         coin = Coin("Coin", 1, "sprites/pickups/coin");
         coin5 = Coin("CoinPile", 5, "sprites/pickups/coin_pile");
@@ -128,7 +139,7 @@ public static class Prefabs
     // A tile of tileWidth sprite widths whose root is its left end at terrain height; its top is the ground the heroes run on.
     static GameObject Tile(string name, string sprite, bool hazard)
     {
-        const int tileWidth = 4;
+        const int tileWidth = 3;
         var go = Kit.Obj(name);
         go.layer = GROUND;
         Kit.SpriteChild(go.transform, "Sprite", sprite, 0.5f, -0.5f);

@@ -135,7 +135,7 @@ public static class Scenes
         var cameraObject = Kit.Obj("Main Camera");
         cameraObject.tag = "MainCamera";
         cameraObject.transform.position = new Vector3(0, 1.5f, -10);
-        cameraObject.Add<Camera>().orthographicSize = 5f;
+        cameraObject.Add<Camera>().orthographicSize = 3.5f;
         cameraObject.Add<AudioListener>();
         var cameraController = cameraObject.Add<CameraController>();
         cameraController.smoothTime = 0.3f;
@@ -207,7 +207,7 @@ public static class Scenes
         session.mountainsAnim = mountains;
         var startQuest = Kit.Button(hud.transform, "StartQuestButton", "Start Quest", session.StartRun, 0, -400);
         session.startButtonAnimator = startQuest.gameObject.Add<Animator>();
-        session.startButtonLabel = startQuest.GetComponentInChildren<Text>();
+        session.startButtonLabel = startQuest.GetComponentInChildren<Text>(true);
     }
 
     static T Manager<T>(Transform managers) where T : Component
@@ -256,7 +256,7 @@ public static class Scenes
         spawner.enemyParent = Kit.Obj("Enemies", world);
         spawner.bonusEnemySpawnPercent = 10;
         spawner.numberOfPotentialBonusEnemies = 2;
-        spawner.spawnFromCameraOffset = new Vector2(12, -0.4f);
+        spawner.spawnFromCameraOffset = new Vector2(9, -0.4f);
         spawner.minDistanceForSpawn = 4;
         spawner.enemyAutoDespawnLeftPosition = 12;
         return spawner;
@@ -276,7 +276,7 @@ public static class Scenes
         spawner.chestPrefab = Prefabs.chest;
         spawner.itemPrefab = Prefabs.item;
         spawner.passiveFeedbackTextPrefab = Prefabs.passiveFeedbackText;
-        spawner.spawnFromCameraOffsetX = 12;
+        spawner.spawnFromCameraOffsetX = 9;
         spawner.maxSimultaneousAutoPickups = 5;
         spawner.minDistanceForSpawn = 3;
         spawner.pickupAutoDespawnLeftPosition = 12;
@@ -397,6 +397,17 @@ public static class Scenes
         pauseButton.enabledSprite = Kit.Sprite("sprites/ui/play");
         pauseButton.disabledSprite = Kit.Sprite("sprites/ui/pause");
 
+        // The party in the corner: the hero in each party slot.
+        var partyUI = Kit.UI("Party", t, -760, -300, 300, 300).Add<PartyUI>();
+        partyUI.parent = Kit.UI("PartySlots", partyUI.transform, 0, 0, 300, 300);
+        for (int i = 0; i < 3; i++)
+        {
+            var slot = Kit.UI("PartySlot" + i, partyUI.parent.transform, 0, 100 - 100 * i, 300, 90).Add<PartySlotUI>();
+            slot.Set("partySlot", i);
+            slot.characterSprite = Kit.UI("Portrait", slot.transform, -100, 0, 80, 80).Add<Image>();
+            slot.countLabel = Kit.UI("HeroName", slot.transform, 50, 0, 200, 40).Add<TextMeshProUGUI>();
+        }
+
         var boss = Kit.UI("BossHUD", t, 0, 440, 600, 30).Add<BossHUDUI>();
         boss.healthBar = Kit.UI("BossHealth", boss.transform, 0, 0, 600, 30).Add<Slider>();
         Kit.UI("DisconnectionIcon", t, 900, -500, 40, 40).Add<Image>().gameObject.Add<DisconnectionIcon>();
@@ -462,7 +473,7 @@ public static class Scenes
         end.questTitle = Kit.Label(t, "QuestTitle", "", 0, 280);
         end.questDifficulty = Kit.Label(t, "QuestDifficulty", "", 0, 240);
         var close = Kit.Button(t, "ContinueButton", "", end.CloseButtonPress, 0, -380);
-        end.closeButtonText = close.GetComponentInChildren<Text>();
+        end.closeButtonText = close.GetComponentInChildren<Text>(true);
         end.jingle = go.Add<AudioSource>();
         end.jingleWin = new AudioClip { name = "jingle_win" };
         end.jingleFail = new AudioClip { name = "jingle_fail" };
@@ -512,7 +523,7 @@ public static class Scenes
         unlock.parent = Kit.UI("HeroUnlockPanel", go.transform, 0, 0, 1000, 800);
         var t = unlock.parent.transform;
         unlock.button = Kit.Button(t, "UnlockHeroButton", "", null, 0, -300);
-        unlock.buttonText = unlock.button.GetComponentInChildren<Text>();
+        unlock.buttonText = unlock.button.GetComponentInChildren<Text>(true);
         Kit.Button(t, "HeroUnlockCloseButton", "Close", unlock.CloseButtonPress, 450, 350);
         unlock.Fill(t);
         unlock.parent.SetActive(false);
