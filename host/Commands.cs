@@ -200,6 +200,8 @@ public static class Commands
         var data = new PointerEventData(EventSystem.current) { position = ScreenPosition(go) };
         var down = Handler<IPointerDownHandler>(go);
         var click = Handler<IPointerClickHandler>(go);
+        // The engine's buttons take the press themselves: a press handler above the clicked button gets none
+        if (click != null && click.GetComponent<Selectable>() != null && down != click && Handler<IPointerDownHandler>(click) == down) down = null;
         var press = down ?? click;
         if (press == null && Handler<IPointerUpHandler>(go) == null) throw new ArgumentException(name + " takes no clicks");
         var button = click == null ? null : click.GetComponent<Button>();
@@ -337,6 +339,8 @@ public static class Commands
             var tmp = t.GetComponent<TextMeshProUGUI>();
             if (tmp != null && tmp.isActiveAndEnabled) text = tmp.text;
             if (!string.IsNullOrEmpty(text)) Console.WriteLine(PathOf(t) + ": " + text.Replace("\n", "\\n"));
+            // What can be dragged (a hero's card) is named by the picture it shows
+            else if (Handler<IDragHandler>(t.gameObject) != null && SpriteShown(t) != null) Console.WriteLine(PathOf(t) + ": [" + SpriteShown(t) + "]");
         }
         if (CurrencyManager.instance != null)
             Console.WriteLine("currencies: GOLD " + CurrencyManager.instance.GetCurrency(Currency.GOLD) + ", CAKE " + CurrencyManager.instance.GetCurrency(Currency.CAKE));

@@ -85,8 +85,8 @@ public static class Panels
         var go = Kit.UI("HeroCard", null, 0, 0, 140, 140);
         var card = go.Add<SlotItem>();
         card.characterSprite = Kit.UI("Portrait", go.transform, 0, 0, 120, 120).Add<Image>();
-        card.lockedIcon = Kit.UI("LockedIcon", go.transform, 40, 40, 30, 30);
-        card.notification = Kit.UI("Notification", go.transform, 50, 50, 20, 20);
+        card.lockedIcon = Kit.Label(go.transform, "LockedIcon", "Locked", 0, 40).gameObject;
+        card.notification = Kit.Label(go.transform, "Notification", "!", 50, 50).gameObject;
         var revive = Kit.UI("ReviveLayer", go.transform, 0, -60, 140, 60);
         card.reviveLayer = revive;
         card.reviveCountdown = Kit.Label(revive.transform, "ReviveCountdown", "", 0, 20);
@@ -257,15 +257,19 @@ public static class Panels
         return Kit.Prefab(go);
     }
 
+    // A potion slot: the frame shows the slot's colour and the potion in it; its button (AddPotionN, which hides itself
+    // once the slot is filled) opens the potion selection.
     static EquipmentSlotButton PotionSlot(Transform parent, int index)
     {
-        var go = Kit.UI("PotionSlot" + index, parent, -250 + 250 * index, 0, 200, 200);
+        var frame = Kit.UI("PotionSlot" + index, parent, -250 + 250 * index, 0, 200, 200).transform;
+        var go = Kit.UI("AddPotion" + index, frame, 0, 0, 200, 200);
         go.Add<Image>();
         var slot = go.Add<EquipmentSlotButton>();
         slot.slotNum = index;
         slot.selectionButton = go.Add<Button>();
-        slot.slotImage = Kit.UI("SlotImage", go.transform, 0, 0, 150, 150).Add<Image>();
-        slot.equipmentImage = Kit.UI("EquipmentImage", go.transform, 0, 0, 100, 100).Add<Image>();
+        slot.slotImage = Kit.UI("SlotImage", frame, 0, 0, 150, 150).Add<Image>();
+        slot.equipmentImage = Kit.UI("EquipmentImage", frame, 0, 0, 100, 100).Add<Image>();
+        slot.equipmentName = Kit.UI("EquipmentName", frame, 0, -60, 200, 40).Add<TextMeshProUGUI>();
         slot.prompt = Kit.UI("Prompt", go.transform, 0, -60, 200, 40);
         slot.promptText = slot.prompt.Add<TextMeshProUGUI>();
         slot.redSlot = Kit.Sprite("sprites/ui/slot_red");
@@ -491,6 +495,7 @@ public static class Panels
         var castle = go.Add<CastleBuildingUI>();
         castle.Set("anim", go.Add<Animator>()).Set("kingNotification", Kit.Obj("KingNotification", go.transform, 0, 1));
         Kit.Button(go.transform, "KingButton", "King", castle.ShowQuest, 0, 0);
+        Kit.Button(go.transform, "CastleLevelButton", "Castle", () => UIManager.instance.buildingPane.Show(), 3, 0);
         Kit.Button(go.transform, "CastleBackButton", "Back", castle.Hide, -7, 2);
         return Kit.Prefab(castle);
     }

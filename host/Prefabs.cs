@@ -195,6 +195,8 @@ public static class Prefabs
         var trigger = go.Add<CircleCollider2D>();
         trigger.isTrigger = true;
         trigger.radius = radius;
+        // A pickup thrown from an enemy or a chest lands on the ground and lies there.
+        Feet(go, new Vector2(radius, radius));
         return go;
     }
 
@@ -326,7 +328,7 @@ public static class Prefabs
         character.characterAnimator = sprite.gameObject.Add<Animator>();
         character.maxSpeed = 4f;
         character.cappedMaxSpeed = 6f;
-        character.jumpTakeOffSpeed = 7f;
+        character.jumpTakeOffSpeed = 12f;
         character.speedIncreaseRate = 0.05f;
         character.jumpSpeedDampening = 0.5f;
         character.invulnerabilityTime = 1f;

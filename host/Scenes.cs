@@ -307,14 +307,22 @@ public static class Scenes
         castle.Add<SpriteRenderer>().sprite = Kit.Sprite("sprites/town/castle");
         castle.Add<BoxCollider2D>().size = new Vector2(3, 3);
         castle.Add<CastleButton>();
-        town.castleNotification = Kit.Obj("CastleNotification", castle.transform, 0, 2);
-        town.barracksNotification = Kit.Obj("BarracksNotification", town.barracksHotspots.transform, 0, 2);
-        town.alchemyNotification = Kit.Obj("AlchemyNotification", town.alchemyHotspots.transform, 0, 2);
-        town.minesNotification = Kit.Obj("MineNotification", town.mineHotspots.transform, 0, 2);
-        town.barracksLock = Kit.Obj("BarracksLock", town.barracksHotspots.transform);
-        town.alchemyLock = Kit.Obj("AlchemyLock", town.alchemyHotspots.transform);
-        town.minesLock = Kit.Obj("MineLock", town.mineHotspots.transform);
+        town.castleNotification = Sign(castle.transform, "CastleNotification", "!", 2);
+        town.barracksNotification = Sign(town.barracksHotspots.transform, "BarracksNotification", "!", 2);
+        town.alchemyNotification = Sign(town.alchemyHotspots.transform, "AlchemyNotification", "!", 2);
+        town.minesNotification = Sign(town.mineHotspots.transform, "MineNotification", "!", 2);
+        town.barracksLock = Sign(town.barracksHotspots.transform, "BarracksLock", "Locked");
+        town.alchemyLock = Sign(town.alchemyHotspots.transform, "AlchemyLock", "Locked");
+        town.minesLock = Sign(town.mineHotspots.transform, "MineLock", "Locked");
         return town;
+    }
+
+    // A notification or a lock over a building: the icon, shown as a short text.
+    static GameObject Sign(Transform building, string name, string text, float y = 0)
+    {
+        var go = Kit.Obj(name, building, 0, y);
+        go.Add<Text>().text = text;
+        return go;
     }
 
     static GameObject Building(Transform town, string name, float x, UnlockableBuildingType type)
@@ -359,6 +367,7 @@ public static class Scenes
         hud.audioButton.enabledSprite = Kit.Sprite("sprites/ui/audio_on");
         hud.audioButton.disabledSprite = Kit.Sprite("sprites/ui/audio_off");
         Kit.Button(settings.transform, "CreditsButton", "Credits", settings.CreditsButtonPress, 0, 0);
+        Kit.Button(settings.transform, "FacebookButton", "Log in with Facebook", session.FacebookLogin, 0, -100).gameObject.AddComponent<FacebookButton>();
         Kit.Button(settings.transform, "SettingsCloseButton", "Close", settings.CloseButtonPress, 350, 250);
         settings.gameObject.SetActive(false);
 

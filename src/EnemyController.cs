@@ -100,6 +100,7 @@ public class EnemyController : MonoBehaviour, IHealthTarget
         }
 
         currentHealth = Mathf.Max(0, currentHealth - damage);
+        if (enemyDetail.isBoss) FindObjectOfType<BossHUDUI>().UpdateHealthBar(currentHealth, maxHealth);
 
         if (currentHealth <= 0)
         {

@@ -20,7 +20,8 @@ public class FriendMarkerManager : MonoBehaviour
 
         float startX = PartyController.instance.ActiveCharacter.transform.position.x;
 
-        new LeaderboardDataRequest()
+        // The player's own entries are told by their server id: a player not logged in to Facebook has no Facebook id to match
+        GamesparksManager.instance.GetPlayerDetails((details) => new LeaderboardDataRequest()
             .SetLeaderboardShortCode("RUN_HIGHSCORE.LEVEL_ID." + run.shortCode)
             .SetEntryCount(maxMarkers)
             .Send((response) =>
@@ -37,7 +38,7 @@ public class FriendMarkerManager : MonoBehaviour
                     long score = entry.GetNumberValue("SCORE") ?? 0;
 
                     // The player's own entries make one marker for their best
-                    if (entry.ExternalIds.GetString("FB") == FacebookManager.instance.facebookID)
+                    if (entry.UserId == details.UserId)
                     {
                         bestScore = System.Math.Max(bestScore, score);
                     }
@@ -51,7 +52,7 @@ public class FriendMarkerManager : MonoBehaviour
                 {
                     SpawnMarker(startX, bestScore).Setup(bestScore);
                 }
-            });
+            }));
     }
 
     MiniHighscore SpawnMarker(float startX, long score)

@@ -22,6 +22,7 @@ public class IdleBuildingUI : MonoBehaviour
         TownManager.instance.SetNotificationState(false);
 
         RefreshSlotList();
+        UIManager.instance.idleUI.Show();
 
         IdleManager.instance.StartUpdateTick();
     }
@@ -56,6 +57,7 @@ public class IdleBuildingUI : MonoBehaviour
         TownManager.instance.SetNotificationState(true);
         SessionManager.instance.townManager.UpdateDisplayedNotifications();
         PartyController.instance.SetInBuilding(false);
+        UIManager.instance.idleUI.Hide();
         IdleManager.instance.EndUpdateTick();
         TownManager.instance.AllowClickingBuildings();
     }

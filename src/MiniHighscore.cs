@@ -24,7 +24,7 @@ public class MiniHighscore : MonoBehaviour
 
 		FacebookManager.instance.GetProfilePicture(id, SetPicture);
 
-        surround.color = FacebookManager.instance.facebookID == id ? yourColor : theirColor;
+        surround.color = id != null && FacebookManager.instance.facebookID == id ? yourColor : theirColor;
 	}
 
 	public void Setup(long score)

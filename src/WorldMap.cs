@@ -30,7 +30,7 @@ public class WorldMap : MonoBehaviour
 
             GameObject runButton = Instantiate(runButtonPrefab, runButtonsParent);
             runButton.name = "Run_" + run.shortCode;
-            runButton.GetComponentInChildren<Text>().text = run.title + "\n" + stars + "/" + STARS_PER_RUN;
+            runButton.GetComponentInChildren<Text>(true).text = run.title + "\n" + stars + "/" + STARS_PER_RUN;
             runButton.GetComponent<Button>().onClick.AddListener(() => UIManager.instance.runSelectionUI.Show(run));
         }
 
