@@ -195,9 +195,10 @@ public static class Panels
         ui.boostPanelParent = Kit.UI("BoostPanelParent", t, 500, 300, 400, 200);
         ui.boostPanelPrefab = BoostPanel();
         ui.prefab = Kit.Prefab(Kit.UI("IdleSlot", null));
+        // The panel goes with the mine (its Back closes both); the heroes work at the mine's deposits, so the panel's own row is not shown.
         var slots = Row("IdleSlots", t, 0, -100);
         ui.Set("idleSlots", new[] { IdleSlot(slots, 0, 400), IdleSlot(slots, 1, 400), IdleSlot(slots, 2, 400) });
-        Kit.Button(t, "IdleCloseButton", "Close", ui.Hide, 750, 400);
+        slots.gameObject.SetActive(false);
         return Kit.Prefab(go);
     }
 

@@ -36,7 +36,7 @@ public class AdvertsUI : MonoBehaviour
     {
         currentOfferState = OfferState.OFFER_ADVERT;
         characterBlurb.text = "Roll up, roll up! For just a few moments of your time...";
-        actionButton.GetComponentInChildren<Text>().text = "Watch Advert";
+        actionButton.GetComponentInChildren<Text>(true).text = "Watch Advert";
         closeButton.gameObject.SetActive(true);
         currentRewardQty = rewardQty;
         currentRewardType = rewardType;

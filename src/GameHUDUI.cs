@@ -106,7 +106,7 @@ public class GameHUDUI : MonoBehaviour
 		}
 
 
-        SetCakeTimerCanBeShown(CurrencyManager.instance.GetCurrency(Currency.CAKE) != GlobalConfig.instance.data.maxCake);
+        SetCakeTimerCanBeShown(CurrencyManager.instance.GetCurrency(Currency.CAKE) < GlobalConfig.instance.data.maxCake);
     }
 
     public void DisplayFeedbackMessage(string message, FeedbackIconType feedbackIconType, bool delayedHide)

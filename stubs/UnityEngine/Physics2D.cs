@@ -86,10 +86,13 @@ namespace UnityEngine
         }
 
         // How far the own colliders can move by d along an axis (0 = x, 1 = y) before touching a solid collider.
-        // Colliders that already overlap do not block, so nothing gets stuck.
+        // Colliders that already overlap (by more than the contact offset) do not block, so nothing gets stuck; one sunk
+        // in by less (float rounding of a box resting on another) still holds it, and side by side boxes it rests on
+        // (the seams of the ground) do not stop it.
         static float Block(List<Collider2D> own, List<Collider2D> solids, int axis, float d)
         {
             if (d == 0) return 0;
+            const float skin = Physics2D.contactOffset;
             foreach (var a in own)
             {
                 Bounds ab = a.bounds;
@@ -97,10 +100,10 @@ namespace UnityEngine
                 {
                     if (Physics2D.Ignored(a, o)) continue;
                     Bounds ob = o.bounds;
-                    if (!Physics2D.Overlap(ab, ob, 1 - axis, 0) || Physics2D.Overlap(ab, ob, axis, 0)) continue;
+                    if (!Physics2D.Overlap(ab, ob, 1 - axis, -skin) || Physics2D.Overlap(ab, ob, axis, -skin)) continue;
                     float gap = d > 0 ? Physics2D.Min(ob, axis) - Physics2D.Max(ab, axis) : Physics2D.Max(ob, axis) - Physics2D.Min(ab, axis);
-                    if (d > 0 && gap >= 0 && gap < d) d = gap;
-                    else if (d < 0 && gap <= 0 && gap > d) d = gap;
+                    if (d > 0 && gap >= -skin && gap < d) d = Mathf.Max(0, gap);
+                    else if (d < 0 && gap <= skin && gap > d) d = Mathf.Min(0, gap);
                 }
             }
             return d;
@@ -179,7 +182,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        const float contactOffset = 0.01f;
+        internal const float contactOffset = 0.01f;
         static readonly bool[,] ignoredLayers = new bool[32, 32];
         static Dictionary<Pair, bool> contacts = new Dictionary<Pair, bool>();
 
