@@ -339,8 +339,9 @@ public static class Commands
             var tmp = t.GetComponent<TextMeshProUGUI>();
             if (tmp != null && tmp.isActiveAndEnabled) text = tmp.text;
             if (!string.IsNullOrEmpty(text)) Console.WriteLine(PathOf(t) + ": " + text.Replace("\n", "\\n"));
-            // What can be dragged (a hero's card) is named by the picture it shows
-            else if (Handler<IDragHandler>(t.gameObject) != null && SpriteShown(t) != null) Console.WriteLine(PathOf(t) + ": [" + SpriteShown(t) + "]");
+            // What can be dragged (a hero's card) and a picture in a row (a result's item, enemy or hero) are named by the picture
+            else if ((Handler<IDragHandler>(t.gameObject) != null || (t.parent != null && t.parent.GetComponent<HorizontalLayoutGroup>() != null))
+                && SpriteShown(t) != null) Console.WriteLine(PathOf(t) + ": [" + SpriteShown(t) + "]");
         }
         if (CurrencyManager.instance != null)
             Console.WriteLine("currencies: GOLD " + CurrencyManager.instance.GetCurrency(Currency.GOLD) + ", CAKE " + CurrencyManager.instance.GetCurrency(Currency.CAKE));

@@ -142,7 +142,7 @@ public class TownTests
     {
         InTown(100, 1);
         Play.Do("click Barracks", "wait 0.5", "click Panels/knight", "wait 0.5");
-        Assert.True(Play.Shows("Attack: 30"));
+        Assert.True(Play.Shows("Attack: 30") && Play.Shows("Level Up (20g)"));
         Play.Do("click UpgradeHeroButton", "wait 0.5");
         Assert.True(Play.Shows("Attack: 40"));
         Assert.Equal(80, Gold);
@@ -173,8 +173,7 @@ public class TownTests
         CurrencyManager.instance.EarnCurrency(Currency.GOLD, 1000, "test");
         upgrades.Upgrade("rogue");
         Assert.Equal(1, upgrades.GetUpgradeLevel("rogue"));
-        upgrades.Upgrade("knight");
-        upgrades.Upgrade("knight");
+        for (int i = 0; i < 2; i++) upgrades.Upgrade("knight");
         Assert.Equal(2, upgrades.GetUpgradeLevel("knight"));
         Assert.Equal(999, Gold);
 
@@ -196,7 +195,7 @@ public class TownTests
             for (int slot = 0; slot < 3; slot++) upgrades.SetSlot("knight", slot, new[] { "red_potion", "yellow_potion", "blue_potion" }[slot]);
             upgrades.Upgrade("knight");
         }
-        Assert.Equal(CharacterManager.instance.MaxLevel, upgrades.GetUpgradeLevel("knight"));
+        Assert.Equal(5, upgrades.GetUpgradeLevel("knight"));
         Assert.Equal(5, CharacterManager.instance.MaxLevel);
     }
 }

@@ -81,7 +81,12 @@ namespace UnityEngine
             if (dx != velocity.x * dt) velocity.x = 0;
             position += new Vector2(dx, 0);
             float dy = Block(own, solids, 1, velocity.y * dt);
-            if (dy != velocity.y * dt) velocity.y = 0;
+            if (dy != velocity.y * dt)
+            {
+                // Resting on a solid collider: the engine's default friction (0.4) slows a slide.
+                if (velocity.y < 0) velocity.x = Mathf.Sign(velocity.x) * Mathf.Max(0, Mathf.Abs(velocity.x) + 0.4f * Physics2D.gravity.y * gravityScale * dt);
+                velocity.y = 0;
+            }
             position += new Vector2(0, dy);
         }
 
