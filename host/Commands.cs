@@ -347,6 +347,11 @@ public static class Commands
             Console.WriteLine("currencies: GOLD " + CurrencyManager.instance.GetCurrency(Currency.GOLD) + ", CAKE " + CurrencyManager.instance.GetCurrency(Currency.CAKE));
         if (SessionManager.instance != null)
             Console.WriteLine("status: " + SessionManager.instance.currentGameStatus
-                + (ScoreManager.instance != null ? ", distance " + ScoreManager.instance.distanceTravelled.ToString("0.0", CultureInfo.InvariantCulture) : ""));
+                + (ScoreManager.instance != null ? ", distance " + ScoreManager.instance.distanceTravelled.ToString("0.0", CultureInfo.InvariantCulture) : "")
+                + ", volume " + AudioListener.volume.ToString(CultureInfo.InvariantCulture) + (Time.timeScale == 0 ? ", paused" : ""));
+        // On a run, the party from its lead: each hero's health and how high it is off the ground
+        if (SessionManager.instance != null && SessionManager.instance.currentGameStatus == SessionManager.GameStatus.IN_PLAY)
+            Console.WriteLine("party: " + string.Join(", ", PartyController.instance.GetActiveParty().OrderBy(h => h.partyPosition).Select(h => h.snapshot.character.displayName
+                + " " + h.currentHealth + "/" + h.snapshot.maxHealth + " hp, height " + Math.Max(0, h.transform.position.y - SessionManager.instance.playerStartHeight).ToString("0.0", CultureInfo.InvariantCulture))));
     }
 }

@@ -146,9 +146,12 @@ public static class Prefabs
         var piece = go.Add<TerrainPiece>();
         piece.tileWidth = tileWidth;
         piece.isHazard = hazard;
+        // The ground reaches back under the tiles before it (behindCamera): an enemy or a pickup left behind the camera keeps
+        // its ground after those tiles are recycled, until the spawners despawn it.
+        const float behindCamera = 12;
         var ground = go.Add<BoxCollider2D>();
-        ground.size = new Vector2(tileWidth, 1);
-        ground.offset = new Vector2(tileWidth / 2f, -0.5f);
+        ground.size = new Vector2(tileWidth + behindCamera, 1);
+        ground.offset = new Vector2((tileWidth - behindCamera) / 2f, -0.5f);
         if (hazard)
         {
             var spikes = Kit.Obj("Spikes", go.transform, 1.5f, 0.2f);

@@ -305,7 +305,7 @@ public static class Scenes
         town.mineHotspots = Building(go.transform, "Mine", 2, UnlockableBuildingType.MINE);
         var castle = Kit.Obj("Castle", go.transform, 6, 2.5f);
         castle.Add<SpriteRenderer>().sprite = Kit.Sprite("sprites/town/castle");
-        castle.Add<BoxCollider2D>().size = new Vector2(3, 3);
+        ClickArea(castle);
         castle.Add<CastleButton>();
         town.castleNotification = Sign(castle.transform, "CastleNotification", "!", 2);
         town.barracksNotification = Sign(town.barracksHotspots.transform, "BarracksNotification", "!", 2);
@@ -329,9 +329,17 @@ public static class Scenes
     {
         var go = Kit.Obj(name, town, x, 2.5f);
         go.Add<SpriteRenderer>().sprite = Kit.Sprite("sprites/town/" + name.ToLowerInvariant());
-        go.Add<BoxCollider2D>().size = new Vector2(3, 3);
+        ClickArea(go);
         go.Add<BuildingHotspot>().buildingType = type;
         return go;
+    }
+
+    // What takes the clicks on a building: a trigger, which the heroes pass (and jump) in front of.
+    static void ClickArea(GameObject building)
+    {
+        var area = building.Add<BoxCollider2D>();
+        area.size = new Vector2(3, 3);
+        area.isTrigger = true;
     }
 
     static GameHUDUI BuildHUD(Transform canvas, SessionManager session, TerrainController terrain, ComboManager combos)
@@ -374,6 +382,7 @@ public static class Scenes
         Stat(t, "GoldCounter", StatTrackerUI.Stat.GOLD_ALL, -760, 480);
         Stat(t, "CakeCounter", StatTrackerUI.Stat.CAKE_WALLET, -600, 480);
         Stat(t, "ScoreCounter", StatTrackerUI.Stat.SCORE_SESSION, 500, 480);
+        Stat(t, "BestScoreCounter", StatTrackerUI.Stat.SCORE_BEST, 500, 440);
 
         var quest = Kit.UI("Quest", t, -700, 380, 400, 80).Add<QuestUI>();
         quest.goalTitle = Kit.Label(quest.transform, "QuestGoal", "", 0, 15);
@@ -493,6 +502,8 @@ public static class Scenes
         var s = end.succeedLayer.transform;
         end.pointsEarned = Kit.Label(s, "PointsEarned", "", -200, 180);
         end.coinsEarned = Kit.Label(s, "CoinsEarned", "", 200, 180);
+        Stat(s, "TotalScore", StatTrackerUI.Stat.SCORE_TOTAL, -200, 140);
+        Stat(s, "WalletGold", StatTrackerUI.Stat.GOLD_WALLET, 200, 140);
         end.itemsParent = Row("Items", s, 0, 80).gameObject;
         end.enemiesParent = Row("Enemies", s, 0, -40).gameObject;
         end.charactersSucceedParent = Row("Heroes", s, 0, -160).gameObject;

@@ -32,7 +32,7 @@ public class ComboManager : MonoBehaviour
                     return i;
             }
 
-            return 0;
+            return ultraLevels.Length;
         }
     }
 

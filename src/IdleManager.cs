@@ -93,8 +93,8 @@ public class IdleManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
         {
             data.lastCalculatedTime = DateTime.UtcNow.Ticks;
         }
-        lastReportedGold = bankedGold;
         IsRuntimeDataInitialised = true;
+        ReportBankedGold();
     }
 
     void Update()

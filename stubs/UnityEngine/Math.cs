@@ -300,7 +300,7 @@ namespace UnityEngine
                 if (time > sorted[i].time) continue;
                 var a = sorted[i - 1];
                 var b = sorted[i];
-                return b.time == a.time ? b.value : a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time);
+                return time == b.time ? b.value : a.value + (b.value - a.value) * (time - a.time) / (b.time - a.time);
             }
             return sorted[sorted.Length - 1].value;
         }

@@ -59,7 +59,7 @@ namespace UnityEngine
             return count;
         }
 
-        internal void Step(float dt, List<Collider2D> all)
+        internal void Step(float dt, List<Collider2D> all, List<Rigidbody2D> owners)
         {
             if (bodyType == RigidbodyType2D.Static) return;
             if (bodyType == RigidbodyType2D.Dynamic)
@@ -75,8 +75,8 @@ namespace UnityEngine
                 if (velocity != Vector2.zero) position += velocity * dt;
                 return;
             }
-            var own = all.Where(c => c.attachedRigidbody == this && !c.isTrigger).ToList();
-            var solids = all.Where(c => c.attachedRigidbody != this && !c.isTrigger).ToList();
+            var own = all.Where((c, i) => owners[i] == this && !c.isTrigger).ToList();
+            var solids = all.Where((c, i) => owners[i] != this && !c.isTrigger).ToList();
             float dx = Block(own, solids, 0, velocity.x * dt);
             if (dx != velocity.x * dt) velocity.x = 0;
             position += new Vector2(dx, 0);
@@ -222,18 +222,17 @@ namespace UnityEngine
         public static bool Simulate(float step)
         {
             var all = LiveColliders();
+            var owners = all.Select(c => c.attachedRigidbody).ToList();
             foreach (var body in Object.FindObjectsOfType<Rigidbody2D>())
             {
-                if (body.gameObject.activeInHierarchy) body.Step(step, all);
+                if (body.gameObject.activeInHierarchy) body.Step(step, all, owners);
             }
-            UpdateContacts();
+            UpdateContacts(all, owners);
             return true;
         }
 
-        static void UpdateContacts()
+        static void UpdateContacts(List<Collider2D> all, List<Rigidbody2D> bodies)
         {
-            var all = LiveColliders();
-            var bodies = all.Select(c => c.attachedRigidbody).ToList();
             var boxes = all.Select(c => c.bounds).ToList();
             var now = new Dictionary<Pair, bool>();
             for (int i = 0; i < all.Count; i++)
