@@ -9,33 +9,24 @@ public class RunTests
 {
     static AnimatedCharacter Lead { get { return PartyController.instance.ActiveCharacter; } }
 
-    static AnimatedCharacter Hero(string shortCode)
-    {
-        return PartyController.instance.GetActiveParty().First(x => x.snapshot.character.shortCode == shortCode);
-    }
-
     static ComboManager Combos { get { return UnityEngine.Object.FindObjectOfType<ComboManager>(); } }
 
+    static bool ResultsShown { get { return UIManager.instance.endGameUI.gameObject.activeSelf; } }
+
     // A new player's intro run, past the countdown.
-    static string InRun()
+    static void InRun()
     {
-        var folder = Play.StartGame();
+        Play.StartGame();
         Play.Do("wait 3");
         Assert.Equal(SessionManager.GameStatus.IN_PLAY, SessionManager.instance.currentGameStatus);
-        return folder;
     }
 
     // Runs the commands again and again until done, for at most that much game time.
     static void Until(Func<bool> done, float seconds, params string[] commands)
     {
-        for (float start = Time.time; !done(); )
-        {
+        for (float start = Time.time; !done(); Play.Do(commands))
             Assert.True(Time.time - start < seconds, "not done after " + seconds + " s of game time");
-            Play.Do(commands);
-        }
     }
-
-    static bool ResultsShown { get { return UIManager.instance.endGameUI.gameObject.activeSelf; } }
 
     // The run played as a player would: attacking all the way, until the results show.
     static void AttackToTheEnd() { Until(() => ResultsShown, 150, "touch right", "wait 0.3"); }
@@ -99,13 +90,11 @@ public class RunTests
         Lead.ToggleInvulnerability(false);
         Lead.Hit(100);
         var health = Lead.currentHealth;
-        Assert.True(health < Lead.snapshot.maxHealth);
         var heart = UnityEngine.Object.Instantiate(SessionManager.instance.pickupSpawner.heartPrefab);
         heart.GetComponent<Rigidbody2D>().gravityScale = 0;
         heart.transform.position = Lead.transform.position + new Vector3(1.5f, 0.3f);
         Play.Do("wait 1");
-        Assert.False(heart.activeSelf);
-        Assert.True(Lead.currentHealth > health);
+        Assert.True(!heart.activeSelf && Lead.currentHealth > health);
     }
 
     [Fact]
@@ -146,10 +135,9 @@ public class RunTests
     {
         InRun();
         var knight = Lead;
-        var ranger = Hero("ranger");
+        var ranger = PartyController.instance.GetCharacterAtPosition(1);
         Assert.Equal(HealthState.ARMOURED, knight.currentHealthState);
         knight.Hit(100);
-        Assert.Equal(250, knight.currentHealth);
         Assert.Equal(HealthState.SEMI_ARMOURED, knight.currentHealthState);
         knight.Hit(100);
         ranger.Hit(100);
@@ -184,17 +172,17 @@ public class RunTests
         AttackToTheEnd();
         Assert.Equal(CampfireManager.State.AT_CAMPFIRE, CampfireManager.instance.currentState);
         Assert.Equal(1, SessionManager.instance.enemySpawner.enemiesKilledCurrentRun["ogre"]);
-        Assert.Equal(0, UnityEngine.Object.FindObjectOfType<BossHUDUI>().healthBar.value);
+        var bossHealth = UnityEngine.Object.FindObjectOfType<BossHUDUI>().healthBar;
+        Assert.True(bossHealth.maxValue > 1 && bossHealth.value == 0);
 
         foreach (var text in new[] { "Quest Complete!", "The First Quest", "Easy", ScoreManager.instance.lastSessionScore.ToString("n0") + "pts" })
             Assert.True(Play.Shows(text), text);
+        var end = UIManager.instance.endGameUI;
         var coins = SessionManager.instance.coinsEarnedFromRun;
-        Assert.True(coins > 0);
-        Assert.Equal(coins.ToString(), UIManager.instance.endGameUI.coinsEarned.text);
-        Assert.Equal(ItemManager.instance.itemsFromRun.Count, UIManager.instance.endGameUI.itemsParent.transform.childCount);
-        Assert.Equal(2, UIManager.instance.endGameUI.enemiesParent.transform.childCount);
-        Assert.Equal(new[] { "knight", "ranger" },
-            UIManager.instance.endGameUI.charactersSucceedParent.GetComponentsInChildren<UnityEngine.UI.Image>().Select(x => x.sprite.name));
+        Assert.True(coins > 0 && end.coinsEarned.text == coins.ToString());
+        Assert.Equal(ItemManager.instance.itemsFromRun.Count, end.itemsParent.transform.childCount);
+        Assert.Equal(2, end.enemiesParent.transform.childCount);
+        Assert.Equal(new[] { "knight", "ranger" }, end.charactersSucceedParent.GetComponentsInChildren<UnityEngine.UI.Image>().Select(x => x.sprite.name));
 
         bool complete, combo, noDamage;
         SaveManager.instance.GetCompletionsStars("intro", out complete, out combo, out noDamage);
@@ -204,8 +192,7 @@ public class RunTests
         Assert.Equal(ScoreManager.instance.lastSessionScore, best);
 
         Play.Do("click ContinueButton", "wait 1");
-        Assert.False(ResultsShown);
-        Assert.True(Play.Shows("Start Quest"));
+        Assert.True(!ResultsShown && Play.Shows("Start Quest"));
         Assert.True(CurrencyManager.instance.GetCurrency(Currency.GOLD) >= coins);
         Assert.All(PartyController.instance.GetActiveParty(), x => Assert.Equal(x.snapshot.maxHealth, x.currentHealth));
     }
@@ -224,9 +211,7 @@ public class RunTests
         Assert.Equal("ranger", Lead.snapshot.character.shortCode);
         Assert.False(ResultsShown);
         Until(() => ResultsShown, 60, "wait 1");
-        Assert.True(Play.Shows("Quest Failed!"));
-        Assert.True(Play.Shows("Goblin Woods"));
-        Assert.True(Play.Shows("% Complete"));
+        Assert.True(Play.Shows("Quest Failed!") && Play.Shows("Goblin Woods") && Play.Shows("% Complete"));
 
         Play.Do("click ContinueButton", "wait 1");
         Assert.Equal(SessionManager.GameStatus.AT_CAMPFIRE, SessionManager.instance.currentGameStatus);

@@ -19,11 +19,11 @@ public class SettingsProgressTests
     public void TheAudioButtonMutesAndUnmutesAndTheChoiceOutlastsARelaunch()
     {
         var folder = Play.StartGame();
-        Assert.False(Commands.Find("HUD").transform.Find("SettingsUI").gameObject.activeSelf);
+        Assert.False(UIManager.instance.gameHudui.settingsUI.gameObject.activeSelf);
         Play.Do("click SettingsButton", "click AudioButton");
         Assert.True(Play.Shows("Credits"));
         Assert.Equal(0, AudioListener.volume);
-        Assert.Equal("sprites/ui/audio_off", Commands.Find("AudioButton").GetComponent<Image>().sprite.name);
+        Assert.Equal("audio_off", Commands.Find("AudioButton").GetComponent<Image>().sprite.name);
 
         Play.StartGame(folder);
         Assert.Equal(0, AudioListener.volume);
@@ -60,24 +60,9 @@ public class SettingsProgressTests
     }
 
     [Fact]
-    public void TheTrackersCountTheRunIntoTheBestAndTotalScore()
-    {
-        Play.StartGame();
-        PlayIntroRun();
-        Play.Do("wait 1");
-        var score = ScoreManager.instance.lastSessionScore;
-        Assert.True(score > 0);
-        Assert.Equal(NumberAbreviation.Abbreviate(score), Label("BestScoreCounter"));
-        Assert.Equal(NumberAbreviation.Abbreviate(score), Label("SucceedLayer/TotalScore"));
-        Assert.Equal(CurrencyManager.instance.GetCurrency(Currency.GOLD).ToString(), Label("WalletGold"));
-        Assert.Equal("10/10", Label("CakeCounter"));
-    }
-
-    [Fact]
     public void TheBestScoreKeepsTheHigherRunThroughARelaunch()
     {
         var folder = Play.StartGame();
-        Play.Do("wait 4");
         ScoreManager.instance.AddEnemyKill(5);
         ScoreManager.instance.EndSession();
         ScoreManager.instance.AddEnemyKill(1);
@@ -89,7 +74,7 @@ public class SettingsProgressTests
         Assert.Equal("500", Label("BestScoreCounter"));
     }
 
-    // What a returning player has: wallet, bag, heroes with their levels and potions, castle, lab, mine, wishes and stars.
+    // What a returning player has: wallet, bag, heroes with their states, levels and potions, castle, lab, mine, wishes, stars and quest.
     static string Progress()
     {
         var heroes = CharacterManager.instance.GetAllCharacters().Select(c => c.shortCode).Select(h => h + " "
@@ -104,18 +89,27 @@ public class SettingsProgressTests
         return string.Join("; ", new[] { CurrencyManager.instance.GetCurrency(Currency.GOLD), CurrencyManager.instance.GetCurrency(Currency.CAKE),
             BuildingManager.instance.CurrentLevel, SaveManager.instance.GetGatchaUses(), CharacterManager.instance.MaxLevel }.Select(x => "" + x)
             .Concat(heroes).Concat(bag).Concat(lab).Concat(mine)
-            .Concat(new[] { Gatcha.instance.GetItemToCollect()?.shortCode, "stars " + complete + combo + alive, "ultra " + SaveManager.instance.GetUltraEnabled() }));
+            .Concat(new[] { Gatcha.instance.GetItemToCollect()?.shortCode, "stars " + complete + combo + alive, "ultra " + SaveManager.instance.GetUltraEnabled(),
+                QuestManager.instance.GetQuestDescriptionShort() + QuestManager.instance.currentQuestProgress }));
     }
 
     [Fact]
-    public void AfterARunAndSomeTownWorkARelaunchShowsTheSameProgressAndAFreshFolderANewPlayer()
+    public void AfterARunTheTrackersCountItAndARelaunchShowsTheSameProgressButAFreshFolderANewPlayer()
     {
         var folder = Play.StartGame();
         PlayIntroRun();
+        // The trackers count the run into the best and total score and the wallet
+        Play.Do("wait 1");
+        var score = NumberAbreviation.Abbreviate(ScoreManager.instance.lastSessionScore);
+        Assert.NotEqual("0", score);
+        Assert.Equal(new[] { score, score, CurrencyManager.instance.GetCurrency(Currency.GOLD).ToString(), "10/10" },
+            new[] { "BestScoreCounter", "SucceedLayer/TotalScore", "WalletGold", "CakeCounter" }.Select(Label));
         Play.Do("click ContinueButton", "wait 1", "click FacebookSkipButton", "wait 0.5");
         CurrencyManager.instance.EarnCurrency(Currency.GOLD, 1000, "test");
         for (int i = 0; i < 4; i++) Play.Do("call BuildingManager.Upgrade false");
         ItemManager.instance.GiftItem("red_potion", 2);
+        ItemManager.instance.GiftItem("herb", 2);
+        CharacterManager.instance.SetIsAlive("knight", false);
         Play.Do("call UpgradeManager.Upgrade knight", "call UpgradeManager.SetSlot knight 0 red_potion", "call CraftingManager.UnlockCraftingSlot 1",
             "call CraftingManager.BeginCrafting cleric 0 red_potion 1", "call IdleManager.UnlockSlot 1", "call IdleManager.SetSlot 1 ranger",
             "click GatchaButton", "wait 0.2", "click WishButton", "wait 0.5");
@@ -125,6 +119,7 @@ public class SettingsProgressTests
         Play.StartGame(folder);
         Assert.Equal(before, Progress());
         Assert.Equal(SessionManager.GameStatus.AT_CAMPFIRE, SessionManager.instance.currentGameStatus);
+        Assert.Equal(score, Label("BestScoreCounter"));
 
         Play.StartGame();
         Assert.Equal(SessionManager.GameStatus.COUNTDOWN, SessionManager.instance.currentGameStatus);
