@@ -25,8 +25,6 @@ public class BuildingManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
     BuildingDefinitions definitions = new BuildingDefinitions();
     BuildingSaveData save = new BuildingSaveData();
 
-    public bool IsRuntimeDataInitialised { get; private set; }
-
     public int CurrentLevel { get { return save.level; } }
 
     /// <summary>
@@ -49,7 +47,6 @@ public class BuildingManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
         GamesparksManager.instance.GetRuntimeData<BuildingSaveData>("building", (data) =>
         {
             save = data;
-            IsRuntimeDataInitialised = true;
         });
     }
 

@@ -65,8 +65,6 @@ public class CharacterManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
             c.passiveAbilityModule = characterDefaults.passives.Find(x => x.key == c.passive);
 
             HeroCurves own = GetCurves(c.shortCode);
-            c.usesCustomUpgradeCurve = own.upgradeCost != null;
-            c.usesCustomPotionRequirements = own.potionRequirements != null;
             c.potionRequirements = own.potionRequirements ?? config.potionRequirements;
             c.miningRate = own.miningRate ?? config.miningGoldGenerationCurve;
         }

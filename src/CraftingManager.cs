@@ -25,8 +25,6 @@ public class CraftingManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
     /// </summary>
     public CraftingSlot[] slots = new CraftingSlot[0];
 
-    public bool IsRuntimeDataInitialised { get; private set; }
-
     /// <summary>
     /// The lab's level: castle levels reached since the lab opened (0 when it opens). Blueprints up to it can be brewed.
     /// </summary>
@@ -72,7 +70,6 @@ public class CraftingManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
                 slots[i] = new CraftingSlot(costs[i] <= 0 || unlockedSlots.Contains(i) ? CraftingSlotState.EMPTY : CraftingSlotState.LOCKED, null);
             }
         }
-        IsRuntimeDataInitialised = true;
     }
 
     void Update()

@@ -20,7 +20,7 @@ public class CurrencyManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
 
     CurrencyData data = new CurrencyData();
 
-    public bool IsRuntimeDataInitialised { get; private set; }
+    bool initialised;
 
     public DateTime cakeUpdateTime
     {
@@ -49,7 +49,7 @@ public class CurrencyManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
                 data.cake = GlobalConfig.instance.data.startingCake;
                 data.cakeUpdateTime = DateTime.UtcNow;
             }
-            IsRuntimeDataInitialised = true;
+            initialised = true;
             GenerateCake();
             Save();
         });
@@ -57,7 +57,7 @@ public class CurrencyManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
 
     void Update()
     {
-        if (IsRuntimeDataInitialised)
+        if (initialised)
         {
             GenerateCake();
         }

@@ -18,8 +18,6 @@ public class Gatcha : MonoBehaviour, IGamesparksRuntimeDataFetcher
 {
     public static Gatcha instance;
 
-    public bool IsRuntimeDataInitialised { get; private set; }
-
     /// <summary>
     /// When the next wish can be made (in the past while one can).
     /// </summary>
@@ -45,7 +43,6 @@ public class Gatcha : MonoBehaviour, IGamesparksRuntimeDataFetcher
         GamesparksManager.instance.GetRuntimeData<GatchaSaveData>(SAVE_KEY, (received) =>
         {
             data = received;
-            IsRuntimeDataInitialised = true;
         });
     }
 

@@ -3,7 +3,5 @@
 /// </summary>
 public interface IGamesparksRuntimeDataFetcher
 {
-    bool IsRuntimeDataInitialised { get; }
-
     void InitialiseRuntimeData();
 }

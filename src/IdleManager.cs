@@ -25,8 +25,6 @@ public class IdleManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
 
     public event Action OnBankedGoldChange;
 
-    public bool IsRuntimeDataInitialised { get; private set; }
-
     /// <summary>
     /// One per deposit (ConfigData.miningSlotUnlockCosts), by slotId; characterId is empty when nobody mines there.
     /// </summary>
@@ -93,7 +91,6 @@ public class IdleManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
         {
             data.lastCalculatedTime = DateTime.UtcNow.Ticks;
         }
-        IsRuntimeDataInitialised = true;
         ReportBankedGold();
     }
 
@@ -157,7 +154,7 @@ public class IdleManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
     }
 
     /// <summary>
-    /// The hero's mining rate at its level: its own curve if it has one, else the game's.
+    /// The hero's mining rate at its level (its own curve, else the game's: CharacterManager sets it).
     /// </summary>
     public int GetGoldPerMinute(string characterCode)
     {
@@ -167,8 +164,7 @@ public class IdleManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
             return 0;
         }
 
-        AnimationCurve curve = character.miningRate ?? GlobalConfig.instance.data.miningGoldGenerationCurve;
-        return (int)curve.Evaluate(new CharacterSnapshot(character).upgradeLevel);
+        return (int)character.miningRate.Evaluate(new CharacterSnapshot(character).upgradeLevel);
     }
 
     int GetBankedGold(long now)

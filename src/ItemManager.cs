@@ -33,8 +33,6 @@ public class ItemManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
     /// </summary>
     public Dictionary<string, int> itemsFromRun = new Dictionary<string, int>();
 
-    public bool IsRuntimeDataInitialised { get; private set; }
-
     List<Item> items = new List<Item>();
     Dictionary<string, int> inventory = new Dictionary<string, int>();
 
@@ -70,7 +68,6 @@ public class ItemManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
                 inventory[stack.shortCode] = stack.amount;
             }
         }
-        IsRuntimeDataInitialised = true;
 
         if (OnItemChange != null) OnItemChange(null);
     }

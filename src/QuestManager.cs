@@ -22,8 +22,6 @@ public class QuestManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
 {
     public static QuestManager instance;
 
-    public bool IsRuntimeDataInitialised { get; private set; }
-
     public int currentQuestProgress { get; private set; }
 
     public int currentQuestGoalQty { get { return currentQuest == null ? 0 : currentQuest.goalQty; } }
@@ -53,7 +51,6 @@ public class QuestManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
             {
                 currentQuest = quests.Find(x => x.shortCode == saved.shortCode);
                 currentQuestProgress = saved.progress;
-                IsRuntimeDataInitialised = true;
             });
         });
     }

@@ -26,8 +26,6 @@ public class UpgradeManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
 
     UpgradeSaveData save = new UpgradeSaveData();
 
-    public bool IsRuntimeDataInitialised { get; private set; }
-
     void Awake()
     {
         instance = this;
@@ -39,7 +37,6 @@ public class UpgradeManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
         GamesparksManager.instance.GetRuntimeData<UpgradeSaveData>("upgrades", (data) =>
         {
             save = data;
-            IsRuntimeDataInitialised = true;
             EquipmentChanged();
         });
     }

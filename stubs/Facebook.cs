@@ -75,7 +75,6 @@ namespace Facebook.Unity
                     TokenString = "local|" + userId + "|" + name,
                     Permissions = (permissions ?? Enumerable.Empty<string>()).ToList()
                 };
-                result.ResultDictionary["user_id"] = userId;
             }
             if (callback != null) callback(result);
         }
@@ -101,11 +100,7 @@ namespace Facebook.Unity
             else if (method == HttpMethod.GET && path.Length == 2 && path[1] == "picture")
             {
                 var parameters = query.Contains("?") ? query.Substring(query.IndexOf('?') + 1) : "";
-                result.ResultDictionary["data"] = new Dictionary<string, object>
-                {
-                    { "url", "https://graph.facebook.com/" + path[0] + "/picture?" + parameters },
-                    { "is_silhouette", true }
-                };
+                result.ResultDictionary["data"] = new Dictionary<string, object> { { "url", "https://graph.facebook.com/" + path[0] + "/picture?" + parameters } };
             }
             else
             {

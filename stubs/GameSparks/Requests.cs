@@ -55,8 +55,6 @@ namespace GameSparks.Api.Requests
         public LogEventRequest SetEventKey(string key) { eventKey = key; return this; }
         public LogEventRequest SetEventAttribute(string name, string value) { attributes[name] = value; return this; }
         public LogEventRequest SetEventAttribute(string name, long value) { attributes[name] = value; return this; }
-        public LogEventRequest SetEventAttribute(string name, double value) { attributes[name] = value; return this; }
-        public LogEventRequest SetEventAttribute(string name, GSData value) { attributes[name] = value == null ? null : value.BaseData; return this; }
 
         public void Send(Action<LogEventResponse> callback)
         {

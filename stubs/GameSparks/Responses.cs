@@ -20,14 +20,11 @@ namespace GameSparks.Api.Responses
     {
         public bool? NewPlayer { get; internal set; }
         public string UserId { get; internal set; }
-        public string DisplayName { get; internal set; }
-        public string AuthToken { get; internal set; }
     }
 
     public class AccountDetailsResponse : GSResponse
     {
         public GSData Currencies { get; internal set; }
-        public string DisplayName { get; internal set; }
         public string UserId { get; internal set; }
         public GSData ExternalIds { get; internal set; }
     }
@@ -38,14 +35,13 @@ namespace GameSparks.Api.Responses
 
         public class _LeaderboardData
         {
-            // The entry as the server holds it: userId, userName, rank, externalIds and the score fields (SCORE).
+            // The entry as the server holds it: userId, userName, externalIds and the score fields (SCORE).
             public IDictionary<string, object> JSONData { get; internal set; }
 
             GSData Entry { get { return new GSData(JSONData); } }
 
             public string UserName { get { return Entry.GetString("userName"); } }
             public string UserId { get { return Entry.GetString("userId"); } }
-            public long? Rank { get { return Entry.GetLong("rank"); } }
             public GSData ExternalIds { get { return Entry.GetGSData("externalIds") ?? new GSData(); } }
 
             public long? GetNumberValue(string name)

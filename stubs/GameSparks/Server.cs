@@ -132,9 +132,7 @@ namespace GameSparks
             return new AuthenticationResponse
             {
                 NewPlayer = isNew,
-                UserId = playerId,
-                DisplayName = (string)player["displayName"],
-                AuthToken = Guid.NewGuid().ToString("N")
+                UserId = playerId
             };
         }
 
@@ -208,7 +206,6 @@ namespace GameSparks
             return new AccountDetailsResponse
             {
                 UserId = playerId,
-                DisplayName = (string)player["displayName"],
                 ExternalIds = ToGSData(Section(player, "externalIds")),
                 Currencies = ToGSData(Section(player, "currencies")),
                 ScriptData = ToGSData(Section(player, "scriptData"))
@@ -310,14 +307,13 @@ namespace GameSparks
 
             var entries = Section(Section(Load("server.json"), "leaderboards"), shortCode).Properties()
                 .OrderByDescending(x => (long)x.Value).Take((int)Math.Max(0, entryCount));
-            var data = entries.Select((entry, i) =>
+            var data = entries.Select(entry =>
             {
                 var player = LoadPlayer(entry.Name);
                 var json = new JObject
                 {
                     ["userId"] = entry.Name,
                     ["userName"] = player["displayName"],
-                    ["rank"] = i + 1,
                     ["externalIds"] = Section(player, "externalIds"),
                     ["SCORE"] = entry.Value
                 };

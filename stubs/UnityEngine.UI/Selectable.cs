@@ -24,13 +24,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        float min, max = 1, current;
-
-        public float minValue
-        {
-            get { return min; }
-            set { min = value; this.value = current; }
-        }
+        float max = 1, current;
 
         public float maxValue
         {
@@ -38,11 +32,11 @@ namespace UnityEngine.UI
             set { max = value; this.value = current; }
         }
 
-        // Kept between minValue and maxValue.
+        // Kept between 0 and maxValue.
         public float value
         {
             get { return current; }
-            set { current = Mathf.Clamp(value, min, max); }
+            set { current = Mathf.Clamp(value, 0, max); }
         }
     }
 }

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -22,11 +20,6 @@ namespace UnityEngine
         // A new object lives in the active scene; its scripts get Awake/OnEnable at the start of the next frame
         // (at once when made by a running script).
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var type in components) AddComponent(type);
-        }
 
         internal GameObject(string name, bool rectTransform)
         {
@@ -149,16 +142,11 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-        // Calls the method on every script of this object (disabled ones too, as the engine does).
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        // Calls the method on every script of this object that has it (disabled ones too, as the engine does).
+        public void SendMessage(string methodName, object value)
         {
-            bool received = false;
             foreach (var c in components.ToArray())
-                if (c is MonoBehaviour mb && !mb.destroyed) received |= mb.CallMessage(methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+                if (c is MonoBehaviour mb && !mb.destroyed) mb.CallMessage(methodName, value);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)

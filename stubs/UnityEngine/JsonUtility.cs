@@ -10,12 +10,6 @@ using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
-    public interface ISerializationCallbackReceiver
-    {
-        void OnBeforeSerialize();
-        void OnAfterDeserialize();
-    }
-
     public static class JsonUtility
     {
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings
@@ -25,12 +19,10 @@ namespace UnityEngine
             MissingMemberHandling = MissingMemberHandling.Ignore,
         };
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+            return JsonConvert.SerializeObject(obj, Formatting.None, settings);
         }
 
         public static object FromJson(string json, Type type)
@@ -47,16 +39,6 @@ namespace UnityEngine
         class FieldResolver : DefaultContractResolver
         {
             static readonly AssetReference assetReference = new AssetReference();
-
-            protected override JsonContract CreateContract(Type objectType)
-            {
-                if (!typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType)) return base.CreateContract(objectType);
-                // A class that packs itself (a dictionary kept as key and value lists) is written as its fields.
-                var contract = CreateObjectContract(objectType);
-                contract.OnSerializingCallbacks.Add((o, c) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());
-                contract.OnDeserializedCallbacks.Add((o, c) => ((ISerializationCallbackReceiver)o).OnAfterDeserialize());
-                return contract;
-            }
 
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {

@@ -1,14 +1,12 @@
 // Stands in for the engine's 2D physics, the least that lets a run play: every collider is an axis-aligned box
 // (a circle as its box, rotation ignored), dynamic bodies fall and move by velocity and stop on solid colliders,
-// casts sweep boxes, and trigger and collision enter/exit messages follow the overlaps after each step.
+// casts sweep boxes, and OnTriggerEnter2D (the only contact message the game handles) follows the overlaps after each step.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
     public enum ForceMode2D { Force, Impulse }
 
     public class Rigidbody2D : Component
@@ -16,16 +14,10 @@ namespace UnityEngine
         public Vector2 velocity;
         public float angularVelocity;
         public float gravityScale = 1;
-        public RigidbodyType2D bodyType;
-        public float mass = 1;
+        // A kinematic body moves by its velocity only: no gravity, no forces, and solid colliders do not stop it.
+        public bool isKinematic;
         Vector2 force;
         float torque;
-
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
 
         public Vector2 position
         {
@@ -35,16 +27,16 @@ namespace UnityEngine
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (bodyType != RigidbodyType2D.Dynamic) return;
-            if (mode == ForceMode2D.Impulse) velocity += force / mass;
+            if (isKinematic) return;
+            if (mode == ForceMode2D.Impulse) velocity += force;
             else this.force += force;
         }
 
-        // The body turns as a unit shape of its mass: its rotational inertia is its mass.
+        // Bodies have the engine's default mass, 1, and turn as a unit shape: force, torque and inertia are 1 to 1.
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (bodyType != RigidbodyType2D.Dynamic) return;
-            if (mode == ForceMode2D.Impulse) angularVelocity += torque / mass / Mathf.Deg2Rad;
+            if (isKinematic) return;
+            if (mode == ForceMode2D.Impulse) angularVelocity += torque / Mathf.Deg2Rad;
             else this.torque += torque;
         }
 
@@ -61,16 +53,15 @@ namespace UnityEngine
 
         internal void Step(float dt, List<Collider2D> all, List<Rigidbody2D> owners)
         {
-            if (bodyType == RigidbodyType2D.Static) return;
-            if (bodyType == RigidbodyType2D.Dynamic)
+            if (!isKinematic)
             {
-                velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
-                angularVelocity += torque / mass / Mathf.Deg2Rad * dt;
+                velocity += (Physics2D.gravity * gravityScale + force) * dt;
+                angularVelocity += torque / Mathf.Deg2Rad * dt;
             }
             force = Vector2.zero;
             torque = 0;
             if (angularVelocity != 0) transform.Rotate(new Vector3(0, 0, angularVelocity * dt));
-            if (bodyType == RigidbodyType2D.Kinematic)
+            if (isKinematic)
             {
                 if (velocity != Vector2.zero) position += velocity * dt;
                 return;
@@ -178,13 +169,6 @@ namespace UnityEngine
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
-    public class Collision2D
-    {
-        public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
-    }
-
     public static class Physics2D
     {
         internal const float contactOffset = 0.01f;
@@ -251,34 +235,27 @@ namespace UnityEngine
             }
             var before = contacts;
             contacts = now;
-            foreach (var ended in before.Where(p => !now.ContainsKey(p.Key)))
-            {
-                Send(ended.Key.a, ended.Key.b, ended.Value ? "OnTriggerExit2D" : "OnCollisionExit2D", ended.Value);
-                Send(ended.Key.b, ended.Key.a, ended.Value ? "OnTriggerExit2D" : "OnCollisionExit2D", ended.Value);
-            }
-            foreach (var started in now.Where(p => !before.ContainsKey(p.Key)).ToList())
+            foreach (var started in now.Where(p => p.Value && !before.ContainsKey(p.Key)).ToList())
             {
                 Collider2D a = started.Key.a, b = started.Key.b;
-                string message = started.Value ? "OnTriggerEnter2D" : "OnCollisionEnter2D";
                 // A receiver may have switched a collider off or hidden an object meanwhile: that pair no longer touches.
                 if (!Live(a) || !Live(b))
                 {
                     contacts.Remove(started.Key);
                     continue;
                 }
-                Send(a, b, message, started.Value);
-                if (Live(a) && Live(b)) Send(b, a, message, started.Value);
+                Send(a, b);
+                if (Live(a) && Live(b)) Send(b, a);
             }
         }
 
         // Sends to the collider's object and, if the body is on another object, to the body's object too.
-        static void Send(Collider2D self, Collider2D other, string message, bool trigger)
+        static void Send(Collider2D self, Collider2D other)
         {
             if (self == null || other == null) return;
-            object argument = trigger ? (object)other : new Collision2D { collider = other, otherCollider = self };
-            self.gameObject.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
+            self.gameObject.SendMessage("OnTriggerEnter2D", other);
             Rigidbody2D body = self.attachedRigidbody;
-            if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage(message, argument, SendMessageOptions.DontRequireReceiver);
+            if (body != null && body.gameObject != self.gameObject) body.gameObject.SendMessage("OnTriggerEnter2D", other);
         }
 
         internal static List<Collider2D> LiveColliders()
@@ -293,7 +270,7 @@ namespace UnityEngine
 
         static bool IsDynamic(Rigidbody2D body)
         {
-            return body != null && body.bodyType == RigidbodyType2D.Dynamic;
+            return body != null && !body.isKinematic;
         }
 
         internal static bool Ignored(Collider2D a, Collider2D b)

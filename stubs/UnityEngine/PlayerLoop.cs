@@ -159,7 +159,7 @@ namespace UnityEngine
     public static class Time
     {
         internal static double frameTime;
-        static double fixedTimeValue, unscaledTimeValue;
+        static double fixedTimeValue;
         static float frameDelta;
         static bool inFixedStep;
         static float scale = 1f;
@@ -168,7 +168,6 @@ namespace UnityEngine
         public static float time { get { return (float)(inFixedStep ? fixedTimeValue : frameTime); } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDelta; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float unscaledTime { get { return (float)unscaledTimeValue; } }
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -183,7 +182,6 @@ namespace UnityEngine
         internal static void BeginFrame(float unscaled)
         {
             frameCount++;
-            unscaledTimeValue += unscaled;
             frameDelta = unscaled * scale;
             frameTime += frameDelta;
         }

@@ -7,9 +7,7 @@ namespace UnityEngine
 {
     public class WWW : IEnumerator
     {
-        public string url { get; private set; }
-        public bool isDone { get { return true; } }
-        public string error { get { return null; } }
+        readonly string url;
 
         public WWW(string url)
         {
@@ -29,7 +27,7 @@ namespace UnityEngine
 
         // Yielded in a coroutine, it is finished at once.
         object IEnumerator.Current { get { return null; } }
-        bool IEnumerator.MoveNext() { return !isDone; }
+        bool IEnumerator.MoveNext() { return false; }
         void IEnumerator.Reset() { }
     }
 }
