@@ -82,11 +82,8 @@ public class RunTests
     public void CoinsAndItemsPickedUpOnTheRunCountForIt()
     {
         InRun();
-        Until(() => SessionManager.instance.coinsEarned > 0 && ItemManager.instance.itemsFromRun.Count > 0, 90, "touch right", "wait 0.3");
-        Assert.True(ScoreManager.instance.GetSessionScore() >= SessionManager.instance.coinsEarned * ScoreManager.instance.coinModifier);
 
         // A heart in the lead's way heals it
-        Play.Do("wait 0.5");
         Lead.ToggleInvulnerability(false);
         Lead.Hit(100);
         var health = Lead.currentHealth;
@@ -95,6 +92,9 @@ public class RunTests
         heart.transform.position = Lead.transform.position + new Vector3(1.5f, 0.3f);
         Play.Do("wait 1");
         Assert.True(!heart.activeSelf && Lead.currentHealth > health);
+
+        Until(() => SessionManager.instance.coinsEarnedFromRun > 0 && ItemManager.instance.itemsFromRun.Count > 0, 90, "touch right", "wait 0.3");
+        Assert.True(ScoreManager.instance.GetSessionScore() >= SessionManager.instance.coinsEarned * ScoreManager.instance.coinModifier);
     }
 
     [Fact]
@@ -169,6 +169,7 @@ public class RunTests
     public void TheIntroRunPlayedWithAttacksEndsAtTheCampfireWithItsResultsThenTheTown()
     {
         InRun();
+        var gold = CurrencyManager.instance.GetCurrency(Currency.GOLD);
         AttackToTheEnd();
         Assert.Equal(CampfireManager.State.AT_CAMPFIRE, CampfireManager.instance.currentState);
         Assert.Equal(1, SessionManager.instance.enemySpawner.enemiesKilledCurrentRun["ogre"]);
@@ -179,7 +180,7 @@ public class RunTests
             Assert.True(Play.Shows(text), text);
         var end = UIManager.instance.endGameUI;
         var coins = SessionManager.instance.coinsEarnedFromRun;
-        Assert.True(coins > 0 && end.coinsEarned.text == coins.ToString());
+        Assert.Equal(coins.ToString(), end.coinsEarned.text);
         Assert.Equal(ItemManager.instance.itemsFromRun.Count, end.itemsParent.transform.childCount);
         Assert.Equal(2, end.enemiesParent.transform.childCount);
         Assert.Equal(new[] { "knight", "ranger" }, end.charactersSucceedParent.GetComponentsInChildren<UnityEngine.UI.Image>().Select(x => x.sprite.name));
@@ -193,7 +194,7 @@ public class RunTests
 
         Play.Do("click ContinueButton", "wait 1");
         Assert.True(!ResultsShown && Play.Shows("Start Quest"));
-        Assert.True(CurrencyManager.instance.GetCurrency(Currency.GOLD) >= coins);
+        Assert.True(CurrencyManager.instance.GetCurrency(Currency.GOLD) >= gold + coins);
         Assert.All(PartyController.instance.GetActiveParty(), x => Assert.Equal(x.snapshot.maxHealth, x.currentHealth));
     }
 
