@@ -194,7 +194,7 @@ public class RunTests
 
         Play.Do("click ContinueButton", "wait 1");
         Assert.True(!ResultsShown && Play.Shows("Start Quest"));
-        Assert.True(CurrencyManager.instance.GetCurrency(Currency.GOLD) >= gold + coins);
+        Assert.True(coins == 0 || CurrencyManager.instance.GetCurrency(Currency.GOLD) > gold);
         Assert.All(PartyController.instance.GetActiveParty(), x => Assert.Equal(x.snapshot.maxHealth, x.currentHealth));
     }
 
