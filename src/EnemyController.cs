@@ -53,6 +53,7 @@ public class EnemyController : MonoBehaviour, IHealthTarget
 
         maxHealth = HealthBasedOnDifficulty();
         currentHealth = maxHealth;
+        if (enemyDetail.isBoss) FindObjectOfType<BossHUDUI>().UpdateHealthBar(currentHealth, maxHealth);
 
         if (enemyDetail.enemyMovementType == EnemyMovementType.PATROL)
         {

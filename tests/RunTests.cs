@@ -170,10 +170,14 @@ public class RunTests
     {
         InRun();
         var gold = CurrencyManager.instance.GetCurrency(Currency.GOLD);
+        var bossHealth = UnityEngine.Object.FindObjectOfType<BossHUDUI>().healthBar;
+        Func<EnemyController> boss = () => UnityEngine.Object.FindObjectsOfType<EnemyController>().FirstOrDefault(x => x.enemyDetail.isBoss);
+        Until(() => boss() != null, 150, "touch right", "wait 0.3");
+        // Full as the boss appears, before any hit
+        Assert.True(bossHealth.maxValue > 1 && bossHealth.value == bossHealth.maxValue && bossHealth.maxValue == boss().GetMaxHealth());
         AttackToTheEnd();
         Assert.Equal(CampfireManager.State.AT_CAMPFIRE, CampfireManager.instance.currentState);
         Assert.Equal(1, SessionManager.instance.enemySpawner.enemiesKilledCurrentRun["ogre"]);
-        var bossHealth = UnityEngine.Object.FindObjectOfType<BossHUDUI>().healthBar;
         Assert.True(bossHealth.maxValue > 1 && bossHealth.value == 0);
 
         foreach (var text in new[] { "Quest Complete!", "The First Quest", "Easy", ScoreManager.instance.lastSessionScore.ToString("n0") + "pts" })
