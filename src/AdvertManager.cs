@@ -325,11 +325,11 @@ public class AdvertManager : MonoBehaviour
 
                     PartyController.instance.ReviveCharacter(ac.snapshot.character);
                 }
-                // After everyone has been revived, a second pass deactivates every active party
-                // member's game object.
+                // After everyone has been revived, a second pass makes sure every active party
+                // member's game object is shown.
                 foreach (AnimatedCharacter ac in PartyController.instance.GetActiveParty())
                 {
-                    ac.gameObject.SetActive(false);
+                    ac.gameObject.SetActive(true);
                 }
                 break;
             case RewardType.MORE_GATCHA:

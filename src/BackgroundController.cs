@@ -89,7 +89,7 @@ public class BackgroundController : MonoBehaviour
 		// the run sprite differs.
 		isDefault = true;
 
-		if (toDefaultSprite != sprite)
+		if (defaultSprite != sprite)
 		{
 			// Sprites differ, so the run look is entered at once by putting the from-town sprite
 			// on the rightmost slot.

@@ -92,6 +92,7 @@ public class CharacterHUDUI : MonoBehaviour
         speechBubbleParent.SetActive(true);
         speechBubbleContent.text = content;
 
+        CancelInvoke("HideSpeechBubble");
         Invoke("HideSpeechBubble", displayDuration);
     }
 

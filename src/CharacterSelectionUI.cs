@@ -51,7 +51,7 @@ public class CharacterSelectionUI : MonoBehaviour
                                                                 CharacterState.LOCKED,
                                                                 CharacterState.MAKING_POTIONS,
                                                                 CharacterState.MINING).ToList();
-        rosterChars.Sort((a, b) => a.cost >= b.cost ? 1 : -1); ;
+        rosterChars.Sort((a, b) => a.cost.CompareTo(b.cost)); ;
 
         for (var i = 0; i < rosterChars.Count + 1; ++i)
         {
@@ -110,7 +110,7 @@ public class CharacterSelectionUI : MonoBehaviour
 
     public void OnReviveCharacter()
     {
-        reviveWarning.SetActive(CharacterManager.instance.CheckAnyCharacterDead());
+        reviveWarning.SetActive(CharacterManager.instance.CheckAnyCharacterInPartyDead());
     }
 
     public void Refresh()

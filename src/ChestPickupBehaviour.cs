@@ -27,10 +27,11 @@ public class ChestPickupBehaviour : MonoBehaviour
             // If not attacking - turn off collider and remove after short time.
             else
             {
-                // Disabling the collider stops further triggers, and zero gravity keeps the chest
-                // where it is until the delayed hide runs.
+                // Disabling the collider stops further triggers, and zero gravity and velocity keep
+                // the chest where it is until the delayed hide runs.
                 GetComponent<Collider2D>().enabled = false;
                 GetComponent<Rigidbody2D>().gravityScale = 0;
+                GetComponent<Rigidbody2D>().velocity = Vector2.zero;
                 Invoke("DestroyChest", 3);
             }
         }

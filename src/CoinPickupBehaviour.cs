@@ -64,10 +64,13 @@ public class CoinPickupBehaviour : MonoBehaviour
 
     /// <summary>
     /// Pickup is public and does not check isActive, so a direct call credits the coin even during
-    /// the inactive period. Clearing isActive stops later triggers from crediting it twice.
+    /// the inactive period. Clearing isActive stops later triggers from crediting it twice, and a
+    /// coin already flying to the counter (such as one a magnet reaches late) is not credited again.
     /// </summary>
     public void Pickup()
     {
+        if (moveToHUD) return;
+
         SessionManager.instance.IncreaseCoinsEarned(amount);
         
         moveToHUD = true;

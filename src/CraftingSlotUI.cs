@@ -133,7 +133,7 @@ public class CraftingSlotUI : MonoBehaviour
 				{
 					// Character deleted/bugged, fatal error but this needs to be caught somewhere.
 					CraftingManager.instance.CancelCraft(slotId);
-					ShowEmptySlot();
+					RefreshInfo();
 					return;
 				}
 				craftTime = blueprint.GetCraftTime(new CharacterSnapshot(charater));

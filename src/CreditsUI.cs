@@ -69,7 +69,7 @@ public class CreditsUI : MonoBehaviour
 	{
 		if (autoScrolling)
 		{
-			progress += Time.fixedDeltaTime * SCROLL_SPEED;
+			progress += Time.deltaTime * SCROLL_SPEED;
 
 			if (scrollRect.verticalNormalizedPosition < 0.001f)
 			{

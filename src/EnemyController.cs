@@ -370,6 +370,7 @@ public class EnemyController : MonoBehaviour, IHealthTarget
 
         }
         currentWithPlayerState = forcedState;
+        withPlayerTransitionProgress = 0;
     }
 
     private IEnumerator RangeAttacker()

@@ -49,6 +49,7 @@ public class EquipmentSlotButton : MonoBehaviour
 			UIManager.instance.potionSelection.Show (snapshot, slotNum);
         });
 
+		UpgradeManager.instance.OnEquipmentChange -= RefreshUI;
 		UpgradeManager.instance.OnEquipmentChange += RefreshUI;
 		RefreshUI();
 	}
@@ -82,7 +83,7 @@ public class EquipmentSlotButton : MonoBehaviour
         }
         else
         {
-            gameObject.SetActive(false);
+            gameObject.SetActive(true);
             requirement = UpgradeManager.instance.GetPotionRequirement(snapshot.character.shortCode, item.shortCode);
             equipmentImage.gameObject.SetActive(true);
             equipmentImage.sprite = item.icon;

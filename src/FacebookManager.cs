@@ -212,7 +212,7 @@ public class FacebookManager : MonoBehaviour
         yield return www;
         Texture2D tex = www.texture;
 
-        if (tex == null)
+        if (!string.IsNullOrEmpty(www.error) || tex == null)
         {
             Debug.LogWarning("No Profile picture found");
             callbacks.Remove(id);

@@ -7,7 +7,6 @@ public class MeleeAttack : AttackModule
 
     public float attackDelay;
     private float startAttackDelay;
-    private bool attackStarted = false;
 
     public override void Init(AnimatedCharacter character)
     {
@@ -20,8 +19,6 @@ public class MeleeAttack : AttackModule
 
         character.characterAnimator.SetTrigger("attack");
         attackAudio.Play(character.audioSource);
-
-        attackStarted = false;
 
         character.UpdateAttackTimer(attackDelay);
     }
@@ -38,14 +35,12 @@ public class MeleeAttack : AttackModule
         {
             character.UpdateAttackTimer(character.attackTimer - Time.deltaTime);
 
-            if (!attackStarted && character.attackTimer < attackDelay - 0.05f)
+            if (!character.attacking && character.attackTimer < attackDelay - 0.05f)
             {
                 character.ToggleAttacking(true);
                 character.attackCollider.enabled = true;
 
                 SessionManager.instance.enemySpawner.HitAllInContact(character.attackCollider, character);
-
-                attackStarted = true;
             }
 
             if (character.attackTimer <= 0)

@@ -298,7 +298,7 @@ public class PartyController : MonoBehaviour
         {
             return animatedCharacters
                 .Where(x => x != null && x.currentHealthState != HealthState.DEAD)
-                .Select(x => x.GetPassive()).OrderByDescending(y => y.executionPriority).ToList();
+                .Select(x => x.GetPassive()).Where(y => y != null).OrderByDescending(y => y.executionPriority).ToList();
         }
         else
         {

@@ -22,6 +22,7 @@ public class PassiveSpikeProof : PassiveAbilityModule {
 
     public override void OnCharacterDied(AnimatedCharacter deadCharacter) {
         base.OnCharacterDied(deadCharacter);
+        if (deadCharacter.snapshot.character.shortCode != owningCharacterKey) return;
         foreach (var partyCharacter in PartyController.instance.GetActiveParty()) {
             partyCharacter.spriteAnchor.GetComponent<Animator>().SetBool("hovering", false);
         }

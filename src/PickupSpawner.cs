@@ -81,6 +81,13 @@ public class PickupSpawner : MonoBehaviour
         {
             return false;
         }
+
+        // Nor too close to the last pickup, nor past the cap on pickups shown at once.
+        if (Mathf.Abs((cameraTransform.position.x + spawnFromCameraOffsetX) - lastSpawnXPos) < minDistanceForSpawn
+            || allPickupObjects.Count(x => x != null && x.activeSelf) >= maxSimultaneousAutoPickups)
+        {
+            return false;
+        }
         
         return true;
     }

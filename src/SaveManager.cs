@@ -278,6 +278,7 @@ public class SaveManager : MonoBehaviour, IGamesparksRuntimeDataFetcher
     {
         if (response.HasErrors)
         {
+            Debug.Log("Error when trying to get player details: " + response.Errors.JSON);
             return;
         }
 

@@ -86,9 +86,8 @@ public class SessionManager : MonoBehaviour
 		// Enforce Singleton pattern
         if (instance != null)
         {
-            Debug.LogWarning("2 GameSceneManagers Instantiated! Destroying this one.");
-            Destroy(this);
-            return;
+            Debug.LogWarning("2 GameSceneManagers Instantiated! Destroying the old one.");
+            Destroy(instance.gameObject);
         }
         instance = this;
         DontDestroyOnLoad(this.gameObject);
@@ -575,11 +574,11 @@ public class SessionManager : MonoBehaviour
 	///                          UTILS FUNCTIONS
 	///==================================================================
 
-	// Slows down time based on amount. Helper function written to slow down time on crit
+	// Slows down time based on amount for duration real seconds (Invoke counts in scaled time). Helper function written to slow down time on crit
 	public void SlowDown(float duration, float amount)
 	{
 		Time.timeScale = amount;
-		Invoke("ResetSlowdown", duration);
+		Invoke("ResetSlowdown", duration * amount);
 	}
 
 

@@ -275,6 +275,8 @@ public class SlotItem : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerUp
                 timeString = ((int)secondsRemaining) + "s";
             }
             reviveCountdown.text = timeString;
+            timerIcon.gameObject.SetActive(true);
+            reviveCountdown.gameObject.SetActive(true);
 
             int reviveFee = GetReviveFee(this.secondsRemaining);
             // When cake is short, the advert layer is offered unless the advert manager reports

@@ -132,6 +132,7 @@ public class StatTrackerUI : MonoBehaviour
 
         }
 
+        initialised = true;
         UpdateLabel();
     }
 

@@ -1,6 +1,6 @@
 /*
  * Jitters a RectTransform around the offsets captured in Start, with an optional random z
- * rotation, while shakeAmount is positive. SetShake(0) puts the offsets back.
+ * rotation, while shakeAmount is positive. SetShake(0) puts the offsets and the rotation back.
  */
 using UnityEngine;
 
@@ -29,6 +29,7 @@ public class UIShaker : MonoBehaviour
         {
             rectTransform.offsetMax = startMaxOffset;
             rectTransform.offsetMin = startMinOffset;
+            rectTransform.rotation = Quaternion.Euler(startRotation);
         }
     }
 

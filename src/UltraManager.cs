@@ -35,7 +35,7 @@ public class UltraManager : MonoBehaviour
         {
             if (SessionManager.instance.playerInputManager.AttackHeld)
             {
-                if (chargeAudio != null && chargeTime >= 0)
+                if (chargeAudio != null && chargeTime >= 0 && !chargeAudio.isPlaying)
                     chargeAudio.Play();
 
                 PartyController.instance.ActiveCharacter.ultraChargeParticles.Play();

@@ -150,8 +150,13 @@ namespace Telemetry
         {
             get
             {
-                // The asset is reloaded from Resources on each access rather than returned from
-                // the field.
+                // The asset, or the temporary instance, is loaded on the first access and then
+                // returned from the field.
+                if (instance)
+                {
+                    return instance;
+                }
+
                 instance = Resources.Load<TelemetrySettings>("TelemetryInfo");
 
                 if (instance)
@@ -161,8 +166,8 @@ namespace Telemetry
 
                 Debug.LogWarning("No TelemetrySettings set up! Using temporary info");
 
-                // When the asset is missing, a new default instance is created and the warning is
-                // logged on every access.
+                // When the asset is missing, a new default instance is created once and the warning
+                // is logged once.
                 instance = CreateInstance<TelemetrySettings>();
 
                 // HideAndDontSave keeps the temporary instance out of the hierarchy and out of

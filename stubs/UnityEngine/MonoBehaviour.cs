@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's MonoBehaviour: messages found by reflection, coroutines and Invoke.
+// Stands in for the Unity engine's MonoBehaviour: messages found by reflection, coroutines, Invoke and CancelInvoke.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -111,6 +111,11 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             PlayerLoop.invokes.Add(new PlayerLoop.Invocation { owner = this, methodName = methodName, due = Time.After(time) });
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            PlayerLoop.invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.methodName == methodName);
         }
     }
 

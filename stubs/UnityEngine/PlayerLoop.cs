@@ -72,7 +72,7 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
             foreach (var invocation in invokes.Where(i => i.due <= Time.frameTime).OrderBy(i => i.due).ToArray())
             {
-                invokes.Remove(invocation);
+                if (!invokes.Remove(invocation)) continue;
                 var owner = invocation.owner;
                 if (owner.destroyed) continue;
                 if (!owner.CallMessage(invocation.methodName, null))

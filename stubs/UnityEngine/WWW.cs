@@ -19,6 +19,9 @@ namespace UnityEngine
             get { return new Texture2D(Size("width"), Size("height")); }
         }
 
+        // With no network a request never fails.
+        public string error { get { return null; } }
+
         int Size(string name)
         {
             var match = Regex.Match(url ?? "", "[?&]" + name + "=(\\d+)");
