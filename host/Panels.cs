@@ -258,8 +258,8 @@ public static class Panels
         return Kit.Prefab(go);
     }
 
-    // A potion slot: the frame shows the slot's colour and the potion in it; its button (AddPotionN, which hides itself
-    // once the slot is filled) opens the potion selection.
+    // A potion slot: the frame shows the slot's colour and the potion in it; its button (AddPotionN) opens the potion
+    // selection.
     static EquipmentSlotButton PotionSlot(Transform parent, int index)
     {
         var frame = Kit.UI("PotionSlot" + index, parent, -250 + 250 * index, 0, 200, 200).transform;

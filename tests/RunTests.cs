@@ -93,6 +93,20 @@ public class RunTests
         Play.Do("wait 1");
         Assert.True(!heart.activeSelf && Lead.currentHealth > health);
 
+        // A coin the lead touches where its magnet also has it counts once
+        SessionManager.instance.pickupSpawner.StopSpawning();
+        Lead.coinMagnet.SetState(true);
+        var coins = SessionManager.instance.coinsEarned;
+        var coin = UnityEngine.Object.Instantiate(SessionManager.instance.pickupSpawner.coinPrefab);
+        coin.GetComponent<Rigidbody2D>().gravityScale = 0;
+        coin.transform.position = Lead.transform.position + new Vector3(0, 50);
+        Play.Do("wait 1");
+        coin.transform.position = Lead.coinMagnet.transform.position;
+        Play.Do("wait 0.5");
+        Assert.Equal(coins + 1, SessionManager.instance.coinsEarned);
+        Lead.coinMagnet.SetState(false);
+        SessionManager.instance.pickupSpawner.StartSpawning();
+
         Until(() => SessionManager.instance.coinsEarnedFromRun > 0 && ItemManager.instance.itemsFromRun.Count > 0, 90, "touch right", "wait 0.3");
         Assert.True(ScoreManager.instance.GetSessionScore() >= SessionManager.instance.coinsEarned * ScoreManager.instance.coinModifier);
     }
@@ -175,6 +189,11 @@ public class RunTests
         Until(() => boss() != null, 150, "touch right", "wait 0.3");
         // Full as the boss appears, before any hit
         Assert.True(bossHealth.maxValue > 1 && bossHealth.value == bossHealth.maxValue && bossHealth.maxValue == boss().GetMaxHealth());
+        // Hit as it walks with the party, it moves back out of reach rather than jumping there
+        Until(() => boss().transform.position.x - Lead.transform.position.x < 1.05f, 20, "wait 0.1");
+        boss().Hit(1, true);
+        Play.Do("wait 0.1");
+        Assert.True(boss().transform.position.x - Lead.transform.position.x < 2);
         AttackToTheEnd();
         Assert.Equal(CampfireManager.State.AT_CAMPFIRE, CampfireManager.instance.currentState);
         Assert.Equal(1, SessionManager.instance.enemySpawner.enemiesKilledCurrentRun["ogre"]);
@@ -222,5 +241,9 @@ public class RunTests
         Assert.Equal(SessionManager.GameStatus.AT_CAMPFIRE, SessionManager.instance.currentGameStatus);
         Assert.True(Play.Shows("Revive Heroes"));
         Assert.All(PartyController.instance.GetActiveParty(), x => Assert.False(x.gameObject.activeSelf));
+
+        // The advert's revive brings the whole party back, shown
+        AdvertManager.instance.ProvideReward(AdvertManager.RewardType.REVIVE_AT_RUN_END, 1, string.Empty);
+        Assert.All(PartyController.instance.GetActiveParty(), x => Assert.True(x.gameObject.activeSelf && CharacterManager.instance.GetIsAlive(x.snapshot.character.shortCode)));
     }
 }

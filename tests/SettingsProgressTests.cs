@@ -106,6 +106,12 @@ public class SettingsProgressTests
             new[] { "BestScoreCounter", "SucceedLayer/TotalScore", "WalletGold", "CakeCounter" }.Select(Label));
         Play.Do("click ContinueButton", "wait 1", "click FacebookSkipButton", "wait 0.5");
         CurrencyManager.instance.EarnCurrency(Currency.GOLD, 1000, "test");
+        // The gold counter counts up to the new total
+        var gold = NumberAbreviation.Abbreviate(CurrencyManager.instance.GetCurrency(Currency.GOLD));
+        Play.Do("wait 0.02");
+        Assert.NotEqual(gold, Label("GoldCounter"));
+        Play.Do("wait 1");
+        Assert.Equal(gold, Label("GoldCounter"));
         for (int i = 0; i < 4; i++) Play.Do("call BuildingManager.Upgrade false");
         ItemManager.instance.GiftItem("red_potion", 2);
         ItemManager.instance.GiftItem("herb", 2);

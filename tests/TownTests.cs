@@ -121,6 +121,12 @@ public class TownTests
         var remaining = CharacterManager.instance.GetReviveTimeRemaining(CharacterManager.instance.GetCharacter("knight"));
         Assert.InRange(remaining, 25, 30);
         Assert.True(Play.Shows((int)remaining + "s") || Play.Shows((int)remaining + 1 + "s"));
+        // A countdown that ran out shows the revive free; a new one shows its time again
+        var knightSlot = UnityEngine.Object.FindObjectsOfType<SlotItem>().Single(x => x.character != null && x.character.shortCode == "knight");
+        knightSlot.UpdateReviveFeedback(0);
+        Assert.False(knightSlot.reviveCountdown.gameObject.activeInHierarchy);
+        Play.Do("wait 1.5");
+        Assert.True(knightSlot.reviveCountdown.gameObject.activeInHierarchy);
 
         // Short of cake (the knight's revive costs 2) it stays dead
         CurrencyManager.instance.SpendCurrency(Currency.CAKE, CurrencyManager.instance.GetCurrency(Currency.CAKE) - 1);
@@ -151,6 +157,8 @@ public class TownTests
         Play.Do("click AddPotion0", "wait 0.5", "click \"Red Potion\"", "wait 0.5");
         Assert.Equal("red_potion", UpgradeManager.instance.GetSlot("knight", 0).shortCode);
         Assert.Equal(0, ItemManager.instance.GetItemCount("red_potion"));
+        // The filled slot stays, to be opened again
+        Assert.NotNull(Commands.Find("AddPotion0"));
         Play.Do("click AddPotion1", "wait 0.5", "click \"Yellow Potion\"", "wait 0.5",
             "click AddPotion2", "wait 0.5", "click \"Blue Potion\"", "wait 0.5");
         Assert.True(Play.Shows("Level Up (61g)"));
