@@ -54,6 +54,7 @@ public class CharacterBioUI : MonoBehaviour
             Refresh();
         });
 
+        UpgradeManager.instance.OnEquipmentChange -= Refresh;
         UpgradeManager.instance.OnEquipmentChange += Refresh;
 
         Refresh();

@@ -148,6 +148,7 @@ public class PickupSpawner : MonoBehaviour
         // Check if it is affected by the passive ENEMY_LOOT
         foreach (AnimatedCharacter activeCharacter in activeCharacters)
         {
+            if (activeCharacter.GetPassive() == null) continue;
             PassiveAbilityModule.TypeID characterPassive = activeCharacter.snapshot.character.passiveAbilityModule.typeID;
             
             if (characterPassive == PassiveAbilityModule.TypeID.ENEMY_LOOT)
