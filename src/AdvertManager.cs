@@ -285,11 +285,11 @@ public class AdvertManager : MonoBehaviour
             case RewardType.CURRENCY_COINS:
                 // The current building level is read off the curve and truncated; for example, a
                 // curve value of 52.8 gives 52 coins.
-                return (int)coinsRewardCurve.Evaluate((float)BuildingManager.instance.CurrentLevel);
+                return (int)coinsRewardCurve.Evaluate(BuildingManager.instance.CurrentLevel);
             case RewardType.CURRENCY_CAKE:
                 return advertCakeReward;
             case RewardType.ITEM:
-                return (int)itemsRewardCurve.Evaluate((float)BuildingManager.instance.CurrentLevel);
+                return (int)itemsRewardCurve.Evaluate(BuildingManager.instance.CurrentLevel);
             // REVIVE_AT_RUN_END, and every type without its own case, yields a quantity of 1.
             case RewardType.REVIVE_AT_RUN_END:
                 return 1;

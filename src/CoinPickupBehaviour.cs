@@ -80,7 +80,7 @@ public class CoinPickupBehaviour : MonoBehaviour
 
         RectTransform hudAnchor = UIManager.instance.gameHudui.coinAnchor;
         moveToHUDTargetScreenPos = new Vector2(hudAnchor.transform.position.x, hudAnchor.transform.position.y);
-        moveToHUDDestinationPos = (Vector2) Camera.main.ScreenToWorldPoint(moveToHUDTargetScreenPos);
+        moveToHUDDestinationPos = Camera.main.ScreenToWorldPoint(moveToHUDTargetScreenPos);
         ScoreManager.instance.AddCoinCollected(amount);
         
         QuestManager.instance.RequestUpdateProgress(QuestDetail.QuestType.PICKUP_COINS, amount);
@@ -105,7 +105,7 @@ public class CoinPickupBehaviour : MonoBehaviour
             {
                 // The target is converted again on every step because the camera scrolls, so the
                 // counter's world position keeps changing while the start point stays fixed.
-                moveToHUDDestinationPos = (Vector2)Camera.main.ScreenToWorldPoint(moveToHUDTargetScreenPos);
+                moveToHUDDestinationPos = Camera.main.ScreenToWorldPoint(moveToHUDTargetScreenPos);
                 transform.position = Vector2.Lerp(moveToHUDStartPos, moveToHUDDestinationPos, moveToHUDProgress);
             }
             else

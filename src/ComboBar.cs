@@ -33,9 +33,9 @@ public class ComboBar : MonoBehaviour
         for (int i = 0; i < comboManager.ultraLevels.Length; i++)
         {
             if (i > 0)
-                fillLevels[i].fillAmount = (float)(newCombo - comboManager.ultraLevels[i - 1]) / (float)(comboManager.ultraLevels[i] - comboManager.ultraLevels[i - 1]);
+                fillLevels[i].fillAmount = (float)(newCombo - comboManager.ultraLevels[i - 1]) / (comboManager.ultraLevels[i] - comboManager.ultraLevels[i - 1]);
             else
-                fillLevels[i].fillAmount = (float)newCombo / (float)comboManager.ultraLevels[i];
+                fillLevels[i].fillAmount = (float)newCombo / comboManager.ultraLevels[i];
         }
                
     }

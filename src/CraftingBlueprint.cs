@@ -42,7 +42,7 @@ public class CraftingBlueprint {
 	public int GetCraftTime(CharacterSnapshot character)
 	{
 		var maxPossibleLevel = CharacterManager.MaxPossibleLevel() * 4;
-		var skillLevelProportion = (((float) character.skill) / ((float) maxPossibleLevel));
+		var skillLevelProportion = (float) character.skill / maxPossibleLevel;
 		var effectiveTime = (int) (craftTime * GlobalConfig.instance.data.craftTimes.Evaluate(skillLevelProportion));
 		return Math.Max(1, effectiveTime);
 	}

@@ -40,7 +40,7 @@ public class CreditsUI : MonoBehaviour
 		// Add entries for each credit info in the database
 		foreach (CreditEntry creditEntry in creditsDatabase.credits)
 		{
-			GameObject cE = (GameObject)Instantiate(creditEntryPrefab);
+			GameObject cE = Instantiate(creditEntryPrefab);
 			cE.transform.SetParent(creditEntryParent.transform);
 			CreditsEntryUI cEUI = cE.GetComponent<CreditsEntryUI>();
 			cEUI.SetContent(creditEntry);

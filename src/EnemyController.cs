@@ -389,12 +389,12 @@ public class EnemyController : MonoBehaviour, IHealthTarget
                 yield return new WaitForSeconds(BOUNCE_DURATION);
             }
 
-            GameObject projectileObject = (GameObject)Instantiate(enemyDetail.enemyPrefabInfo.rangedProjectilePrefab);
+            GameObject projectileObject = Instantiate(enemyDetail.enemyPrefabInfo.rangedProjectilePrefab);
 
             float theta = Mathf.Deg2Rad * enemyDetail.projectileAngle;
 
             bool isParabolic = enemyDetail.projectileType == EnemyProjectileType.TRAJECTORY;
-            Vector2 projectileDirection = isParabolic ? new Vector2(-1, 1) : new Vector2((float)Mathf.Cos(theta), (float)Mathf.Sin(theta));
+            Vector2 projectileDirection = isParabolic ? new Vector2(-1, 1) : new Vector2(Mathf.Cos(theta), Mathf.Sin(theta));
             float projectileHeight = gameObject.transform.position.y + enemyDetail.projectileOffset;
 
             projectileObject.transform.position = new Vector2(gameObject.transform.position.x - 0.6f, projectileHeight);

@@ -76,7 +76,7 @@ public class EnemySpawner : MonoBehaviour
         {
             return 1f;
         }
-        return 0.8f * ((float)(bossCount + 1) / (float)totalBosses) ;
+        return 0.8f * ((float)(bossCount + 1) / totalBosses) ;
     }
 
     private IEnumerator Spawner()

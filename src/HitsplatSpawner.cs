@@ -13,7 +13,7 @@ public class HitsplatSpawner : MonoBehaviour
 
     public void SpawnHitsplat(Vector2 position, int amount, GameObject parent)
     {
-        GameObject hitsplat = Instantiate(hitsplatPrefab, (Vector3)position, Quaternion.identity);
+        GameObject hitsplat = Instantiate(hitsplatPrefab, position, Quaternion.identity);
         Hitsplat program = hitsplat.GetComponent<Hitsplat>();
 
         if (parent != null)
