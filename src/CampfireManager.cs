@@ -179,8 +179,6 @@ public class CampfireManager : MonoBehaviour
             }
 
             //SET STARS FOR COMPLETED STORY MODE LEVEL
-            string shortCode = SessionManager.instance.currentRun.shortCode;
-
             //Update Completion
             UpdateCompletionStars();
 
@@ -223,8 +221,7 @@ public class CampfireManager : MonoBehaviour
         //Turns off the TextInput object in the game world, the next time the player loads the game world, it will load that the player has already posted their highscore
         SessionManager.instance.inputAnim.gameObject.SetActive(false);
 
-        string gameWorld = null;
-        gameWorld= SessionManager.instance.currentRun.shortCode;
+        string gameWorld = SessionManager.instance.currentRun.shortCode;
 
         new GameSparks.Api.Requests.LogEventRequest()
             .SetEventKey("SUBMIT_RUN_HIGHSCORE")

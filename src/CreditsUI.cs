@@ -40,10 +40,9 @@ public class CreditsUI : MonoBehaviour
 		// Add entries for each credit info in the database
 		foreach (CreditEntry creditEntry in creditsDatabase.credits)
 		{
-			GameObject cE = Instantiate(creditEntryPrefab);
-			cE.transform.SetParent(creditEntryParent.transform);
-			CreditsEntryUI cEUI = cE.GetComponent<CreditsEntryUI>();
-			cEUI.SetContent(creditEntry);
+			GameObject creditEntryObject = Instantiate(creditEntryPrefab);
+			creditEntryObject.transform.SetParent(creditEntryParent.transform);
+			creditEntryObject.GetComponent<CreditsEntryUI>().SetContent(creditEntry);
 		}
 
 		// Set rect according to number of credits

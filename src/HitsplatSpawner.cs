@@ -14,11 +14,10 @@ public class HitsplatSpawner : MonoBehaviour
     public void SpawnHitsplat(Vector2 position, int amount, GameObject parent)
     {
         GameObject hitsplat = Instantiate(hitsplatPrefab, position, Quaternion.identity);
-        Hitsplat program = hitsplat.GetComponent<Hitsplat>();
 
         if (parent != null)
         {
-            program.gameObject.transform.SetParent(parent.transform);
+            hitsplat.transform.SetParent(parent.transform);
         }
     }
 }
