@@ -220,8 +220,8 @@ public class AnimatedCharacter : PhysicsObject, IHealthTarget
             DampenJump();
         }
 
-        bool onGround = !grounded && transform.position.y > -0.1f;
-        characterAnimator.SetBool("jumping", onGround);
+        bool inAir = !grounded && transform.position.y > -0.1f;
+        characterAnimator.SetBool("jumping", inAir);
         
         if(SessionManager.instance.playerInputManager.movementEnabled)
         {

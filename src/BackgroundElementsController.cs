@@ -144,7 +144,7 @@ public class BackgroundElementsController : MonoBehaviour
 		// The roll lies in 0 to 99. The loop does not break, so the highest index whose chance
 		// exceeds the roll wins. With chances [100, 30], a roll of 10 picks index 1 and a roll of
 		// 50 picks index 0. Index 0 is the fallback when nothing matches.
-		int timeToSpawn = Random.Range(0, 100);
+		int spawnRoll = Random.Range(0, 100);
 
 		if (useDefault)
 		{
@@ -153,7 +153,7 @@ public class BackgroundElementsController : MonoBehaviour
 
 			for (int i = 0; i < defaultSpawnChances.Length; i++)
 			{
-				if (timeToSpawn < defaultSpawnChances[i])
+				if (spawnRoll < defaultSpawnChances[i])
 				{
 					returnedElement = defaultSpawnableSprites[i];
 					spawnableIndex = i;
@@ -168,7 +168,7 @@ public class BackgroundElementsController : MonoBehaviour
 
 			for (int i = 0; i < spawnChances.Length; i++)
 			{
-				if (timeToSpawn < spawnChances[i])
+				if (spawnRoll < spawnChances[i])
 				{
 					returnedElement = spawnableSprites[i];
 					spawnableIndex = i;

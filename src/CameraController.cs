@@ -53,8 +53,8 @@ public class CameraController : MonoBehaviour
 
     private float CharacterXPos()
     {
-        AnimatedCharacter respawnPlayer = PartyController.instance.GetRearAliveCharacter();
-        return respawnPlayer.transform.position.x + screenXOffset;
+        AnimatedCharacter rearCharacter = PartyController.instance.GetRearAliveCharacter();
+        return rearCharacter.transform.position.x + screenXOffset;
     }
 
     private void CalcWorldDistanceOffset()

@@ -26,9 +26,9 @@ public class HeroUnlockUI : MonoBehaviour
         button.onClick.RemoveAllListeners();
         buttonText.text = string.Format("Unlock ({0}g)", character.cost);
 
-        int goldUsage = CurrencyManager.instance.GetCurrency(Currency.GOLD);
+        int gold = CurrencyManager.instance.GetCurrency(Currency.GOLD);
 
-        if (goldUsage >= character.cost)
+        if (gold >= character.cost)
         {
             button.interactable = true;
             button.onClick.AddListener(() => CharacterManager.instance.UnlockCharacter(character.shortCode, OnUnlock));

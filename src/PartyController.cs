@@ -302,20 +302,20 @@ public class PartyController : MonoBehaviour
         }
         else
         {
-            var tempPanel = new List<PassiveAbilityModule>();
+            var passives = new List<PassiveAbilityModule>();
             foreach (var character in animatedCharacters)
             {
                 if (character != null)
                 {
-                    var tempPassive = character.GetPassive();
-                    if (tempPassive != null)
+                    var passive = character.GetPassive();
+                    if (passive != null)
                     {
-                        tempPanel.Add(tempPassive);
+                        passives.Add(passive);
                     }
                 }
             }
-            tempPanel = tempPanel.OrderByDescending(y => y.executionPriority).ToList();
-            return tempPanel;
+            passives = passives.OrderByDescending(y => y.executionPriority).ToList();
+            return passives;
         }
     }
 
