@@ -39,7 +39,7 @@ public class EnemyBodyPart : MonoBehaviour {
 
         rigidbody2D.velocity = Vector2.zero;
 
-        float angle = 0.017453292f * Random.Range(20, 45);
+        float angle = Mathf.Deg2Rad * Random.Range(20, 45);
         rigidbody2D.AddForce(new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * Random.Range(8, 10), ForceMode2D.Impulse);
         rigidbody2D.AddTorque(Random.Range(-10f, -5f));
 
