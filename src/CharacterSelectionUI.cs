@@ -51,7 +51,7 @@ public class CharacterSelectionUI : MonoBehaviour
                                                                 CharacterState.LOCKED,
                                                                 CharacterState.MAKING_POTIONS,
                                                                 CharacterState.MINING).ToList();
-        rosterChars.Sort((a, b) => a.cost.CompareTo(b.cost)); ;
+        rosterChars.Sort((a, b) => a.cost.CompareTo(b.cost));
 
         for (var i = 0; i < rosterChars.Count + 1; ++i)
         {

@@ -42,7 +42,7 @@ public class EnemyProjectile : MonoBehaviour
         if (projectileDescending)
         {
             float lerpSpeed = Time.deltaTime * 5;
-            gameObject.transform.position = VectorExtensions.CopyWithY(gameObject.transform.position, gameObject.transform.position.y - lerpSpeed);
+            gameObject.transform.position = gameObject.transform.position.CopyWithY(gameObject.transform.position.y - lerpSpeed);
         }
     }
 

@@ -97,7 +97,7 @@ public class PartyController : MonoBehaviour
             character.UpdateDeadBodyPosition();
         }
 
-        instance.GetPartyPassives().ForEach(x => x.OnLeaderChange()); ;
+        instance.GetPartyPassives().ForEach(x => x.OnLeaderChange());
     }
 
     public void Switch()

@@ -175,7 +175,7 @@ public class SlotItem : MonoBehaviour, IDragHandler, IEndDragHandler, IPointerUp
                     .Find(x => x.shortCode == targetCharacter || x.shortCode == movingCharacter) != null)
                 {
                     string dudeMixing = (characterManager.GetCharacterState(movingCharacter) == CharacterState.MAKING_POTIONS) ? movingCharacter : targetCharacter;
-                    message = string.Format(POPUP_POTION_MSG, characterManager.GetCharacter(dudeMixing).displayName); ;
+                    message = string.Format(POPUP_POTION_MSG, characterManager.GetCharacter(dudeMixing).displayName);
                     showPopup = true;
                 }
                 
