@@ -64,8 +64,8 @@ namespace Telemetry
             // first run may create and save the UID at this point.
             JsonObject json = TelemetryJsonBuilder.BuildJson(telemetryEvent);
 
-            // Each flag read goes through TelemetrySettings.Instance, which repeats the Resources
-            // lookup of the settings asset.
+            // Each flag read goes through TelemetrySettings.Instance, which looks the settings asset
+            // up in Resources on the first read only.
             if (TelemetrySettings.UnityAnalyticsEnabled)
             {
                 SendUnityTelemetry(telemetryEvent);

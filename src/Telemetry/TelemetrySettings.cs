@@ -54,7 +54,7 @@ namespace Telemetry
         private bool enableLogging;
 
         /// <summary>
-        /// Overwritten on every Instance read, so it only holds the result of the latest lookup.
+        /// Set by the first Instance read and returned by every later one.
         /// </summary>
         private static TelemetrySettings instance;
         #endregion
